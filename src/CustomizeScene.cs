@@ -1,4 +1,3 @@
-using JsonFx.Json;
 using Prime31;
 using UnityEngine;
 using UnityEngine.UI;

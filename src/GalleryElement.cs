@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 
 [RequireComponent(typeof(Button))]
 public class GalleryElement : MonoBehaviour {

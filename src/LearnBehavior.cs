@@ -22,7 +22,7 @@ public class LearnBehavior : MonoBehaviour
     private bool selectMode;
 
     [SerializeField]
-    private SoapButton popupButton;
+    private SoapButtonCu popupButton;
 
     private StaticDefaultPDFManager pdfManager;
 

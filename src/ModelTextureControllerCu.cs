@@ -58,6 +58,12 @@ public class ModelTextureControllerCu : MonoBehaviour
         }
     }
 
+    public void SetColorCombination(ColorCombination combination)
+    {
+        SetCabinet(combination.cabinetTexture);
+        SetFascia(combination.fasciaTexture);
+    }
+
 
     public void SetDefaults()
     {

@@ -35,9 +35,9 @@ public class NavigationMenuController : MonoBehaviour
     private void ResetModelColors()
     {
         // Model 0 gets colour combo 3 and model 1 gets combo 7.
-        ModelTextureController fasciaController = cameraController.RequestModelController(0);
+        ModelTextureControllerCu fasciaController = cameraController.RequestModelController(0);
         fasciaController.SetColorCombination(cameraController.RequestColorCombo(3));
-        ModelTextureController cabController = cameraController.RequestModelController(1);
+        ModelTextureControllerCu cabController = cameraController.RequestModelController(1);
         cabController.SetColorCombination(cameraController.RequestColorCombo(7));
     }
 }

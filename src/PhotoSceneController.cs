@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using Vuforia;
-using UnityEngine.Sharing.Unsecure;
 
 // Script attached to the PhotoScene object, handles scene navigation and clicks
 public class PhotoSceneController : MonoBehaviour

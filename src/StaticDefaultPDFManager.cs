@@ -81,8 +81,8 @@ public class StaticDefaultPDFManager : MonoBehaviour {
 
     private void Move(byte[] pdfData, string destinationPath)
     {
-		// This replaces any existing file. It throws if the PDFs folder under the user path does
-		// not exist.
+		// This replaces any existing file, and makes the PDFs folder under the user path if needed.
+		Directory.CreateDirectory (Path.GetDirectoryName (destinationPath));
 		File.WriteAllBytes (destinationPath, pdfData);
     }
 }
