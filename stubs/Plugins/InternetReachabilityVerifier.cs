@@ -14,8 +14,10 @@ public class InternetReachabilityVerifier : MonoBehaviour {
 	// PendingVerification until the first answer; later checks keep the status while they wait.
 	public Status status = Status.PendingVerification;
 
+	// Like the plug-in's prefab, it stays for the whole run.
 	void Awake() {
 		Instance = this;
+		DontDestroyOnLoad(gameObject);
 	}
 
 	void Start() {
