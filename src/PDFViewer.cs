@@ -15,10 +15,9 @@ public class PDFViewer {
             yield return new WaitForEndOfFrame();
         }
 
-		// The whole URI, path included, is lower-cased before Android parses it.
 		string urlToOpen = "file://" + url;
 		AndroidJavaClass uriBuilder = new AndroidJavaClass("android.net.Uri");
-		AndroidJavaObject uri =  uriBuilder.CallStatic<AndroidJavaObject>("parse",urlToOpen.ToLower());
+		AndroidJavaObject uri =  uriBuilder.CallStatic<AndroidJavaObject>("parse",urlToOpen);
 
 		object [] args = new object[2] { ACTION_VIEW, uri };
 		AndroidJavaObject intent = new AndroidJavaObject("android.content.Intent",args);
