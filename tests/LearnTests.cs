@@ -120,4 +120,92 @@ public class LearnTests
 				File.ReadAllBytes(Path.Combine(UserPDFs, name + ".pdf")));
 		Assert.Equal(Path.Combine(UserPDFs, "StoreInformation.pdf"), Row("Store Information").GetEntry().location);
 	}
+
+	[Fact]
+	public void SelectAndCancelSwitchTheRowsAndFooterToSelectMode()
+	{
+		OpenLearn();
+		PDFEntryBehavior row = Row("Foam Soap Guide");
+		Toggle toggle = row.GetComponentsInChildren<Toggle>(true).Single();
+		GameObject offGraphic = toggle.transform.Find("OffGraphic").gameObject;
+		Assert.False(toggle.gameObject.activeSelf);
+		Assert.False(footer.GetComponent<Image>().enabled);
+
+		selectButton.GetComponent<Button>().onClick.Invoke();
+		EngineHost.Frame();
+		Assert.False(selectButton.activeSelf);
+		Assert.True(cancelButton.activeSelf);
+		Assert.All(content.GetComponentsInChildren<PDFEntryBehavior>(), r => { Assert.Single(r.GetComponentsInChildren<Toggle>()); Assert.Empty(r.GetComponentsInChildren<Button>()); });
+		Assert.True(footer.GetComponent<Image>().enabled);
+		Assert.True(shareButton.gameObject.activeSelf);
+		Assert.True(offGraphic.activeSelf);
+		toggle.isOn = true;
+		Assert.False(offGraphic.activeSelf);
+		toggle.isOn = false;
+		Assert.True(offGraphic.activeSelf);
+
+		cancelButton.GetComponent<Button>().onClick.Invoke();
+		EngineHost.Frame();
+		Assert.True(selectButton.activeSelf);
+		Assert.False(cancelButton.activeSelf);
+		Assert.All(content.GetComponentsInChildren<PDFEntryBehavior>(), r => { Assert.Empty(r.GetComponentsInChildren<Toggle>()); Assert.Single(r.GetComponentsInChildren<Button>()); });
+		Assert.False(footer.GetComponent<Image>().enabled);
+		Assert.False(shareButton.gameObject.activeSelf);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// The last intent started: its action, its URI's text and its type.
+	static (string action, string uri, string type) StartedIntent()
+	{
+		AndroidJavaObject intent = (AndroidJavaObject)AndroidJavaObject.Calls.Last(c => c.member == "startActivity").args[0];
+		AndroidJavaObject uri = (AndroidJavaObject)intent.args[1];
+		Assert.Equal("android.net.Uri.parse", uri.className);
+		var setData = intent.calls.Single(c => c.member == "setDataAndType");
+		Assert.Same(uri, setData.args[0]);
+		return ((string)intent.args[0], (string)uri.args[0], (string)setData.args[1]);
+	}
+
+	[Fact]
+	public void TappingARowStartsTheViewIntentForItsPDF()
+	{
+		OpenLearn();
+
+		foreach (string title in new[] { "Foam Soap Guide", "Store Information" })
+		{
+			PDFEntryBehavior row = Row(title);
+			row.GetComponentsInChildren<Button>().Single().onClick.Invoke();
+			var intent = StartedIntent();
+			Assert.Equal("android.intent.action.VIEW", intent.action);
+			Assert.Equal("application/pdf", intent.type);
+			Assert.Equal("file://" + row.GetEntry().location, intent.uri);
+			Assert.True(File.Exists(intent.uri.Substring("file://".Length)), intent.uri);
+		}
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ShareQueuesTheSelectedSheetsAndBackGoesHome()
+	{
+		OpenLearn();
+		selectButton.GetComponent<Button>().onClick.Invoke();
+		EngineHost.Frame();
+		foreach (string title in new[] { "Globe Clean Sell Sheet", "General Care" })
+			Row(title).GetComponentsInChildren<Toggle>().Single().isOn = true;
+
+		shareButton.onClick.Invoke();
+		Holder holder = GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>();
+		Assert.Equal(new[] { 10, 2 }.OrderBy(i => i), holder.PDFList.OrderBy(i => i));
+		Assert.Equal(holder.PDFList.Select(id => id == 2 ? Path.Combine(UserPDFs, "GeneralCare.pdf") : Path.Combine(Harness.DataPath, Harness.RepEmail, "GlobeSellSheet.pdf")), holder.pdfUrlList);
+		Assert.Equal("Sell Sheet(2)", sellSheetText.text);
+		Assert.Equal(new[] { "Share" }, shareAnimator.firedTriggers);
+
+		Texture2D cover = Row("General Care").GetEntry().cover.texture;
+		learn.OnBack();
+		EngineHost.Frame();
+		Assert.True(cover == null);
+		Assert.All(CacheManager.Instance.PDFManager.Pdfs, p => Assert.True(p.loadedPdfThumbnail == null));
+		Assert.Equal("Home", Application.loadedLevelName);
+		Assert.True(learn == null);
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
