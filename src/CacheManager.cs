@@ -278,7 +278,11 @@ public class CacheManager : MonoBehaviour
 			if(InternetReachabilityVerifier.Instance.status == InternetReachabilityVerifier.Status.NetVerified || InternetReachabilityVerifier.Instance.status == InternetReachabilityVerifier.Status.PendingVerification)
 				yield return StartCoroutine(UpdateCache());
 			else
+			{
 				Debug.LogWarning("No Internet Connection, continuing with cached data");
+				cacheLoaded = true;
+				cacheLoading = false;
+			}
 		}
 		
 		yield break;
