@@ -197,8 +197,7 @@ public class GalleryController : MonoBehaviour {
             // filters the destroyed cell out as null.
             if (favState)
             {
-                int x = backupGalleryElements.IndexOf(element);
-                backupGalleryElements.RemoveAt(x);
+                backupGalleryElements.Remove(element);
             }
             AssetManager.Instance.DeletePhoto(element.photoModel.uniquePhotoID);
             Destroy(element.gameObject);

@@ -1,5 +1,8 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -129,6 +132,210 @@ public class PhotoTests
 		Texture2D synced = AssetManager.Instance.GetPhoto(kept);
 		Assert.Equal(64, synced.width);
 		Assert.Equal(Color.white, (Color)synced.GetPixel(3, 4));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// The gallery's level ("ImageGallery" or "SnapShot") as it loads, with its inspector wiring.
+	class GalleryScene
+	{
+		public PhotoSceneController scene;
+		public GalleryController gallery;
+		public Animator animator;
+		public Text selectText;
+		public Image largeImage;
+		public Button back, select, fav, share, delete, confirmDelete, all, favs;
+		public Scrollbar scrollbar;
+		public GameObject content;
+		public ColorBlock active = new ColorBlock { normalColor = Color.gray };
+
+		public GalleryScene(string level)
+		{
+			Application.LoadLevel(level);
+			GameObject prefab = new GameObject("Cell");
+			prefab.AddComponent<Button>();
+			GalleryElement cell = prefab.AddComponent<GalleryElement>();
+			cell.image = Child("Thumb", prefab.transform).AddComponent<Image>();
+			cell.favoriteImage = Child("FavIcon", prefab.transform).AddComponent<Image>();
+			cell.selectedImage = Child("SelectIcon", prefab.transform).AddComponent<Image>();
+			cell.favoriteImage.enabled = cell.selectedImage.enabled = false;
+			Child("Date", prefab.transform).AddComponent<Text>();
+			EngineHost.SetField(cell, "activeColor", Color.white);
+			EngineHost.SetField(cell, "inactiveColor", Color.gray);
+			EngineHost.MakePrefab(prefab);
+
+			GameObject root = Make("PhotoScene");
+			root.tag = "SceneController";
+			scene = root.AddComponent<PhotoSceneController>();
+			gallery = root.AddComponent<GalleryController>();
+			animator = root.AddComponent<Animator>();
+			content = Make("Content", root.transform);
+			largeImage = Make("LargeImage", root.transform).AddComponent<Image>();
+			selectText = Make("SelectText", root.transform).AddComponent<Text>();
+			scrollbar = Make("Scrollbar", root.transform).AddComponent<Scrollbar>();
+			back = Button("Back", root);
+			select = Button("Select", root);
+			fav = Button("Fav", root);
+			share = Button("Share", root);
+			delete = Button("Delete", root);
+			confirmDelete = Button("ConfirmDelete", root);
+			all = Button("All", root);
+			favs = Button("Favs", root);
+			Make("DeleteButtonX", root.transform).AddComponent<Image>();
+			foreach (var field in new (string, object)[] { ("animator", animator), ("largeImage", largeImage), ("galleryController", gallery),
+				("selectButtonText", selectText), ("backButton", back), ("favButton", fav.gameObject), ("shareButton", share.gameObject),
+				("deleteButton", delete.gameObject), ("popupButton", confirmDelete), ("popupButton2", confirmDelete) })
+				EngineHost.SetField(scene, field.Item1, field.Item2);
+			foreach (var field in new (string, object)[] { ("contentObject", content), ("galleryElementPrefab", prefab), ("sceneController", scene),
+				("scrollbar", scrollbar), ("deleteButton", delete), ("favButton", fav), ("shareButton", share), ("deletePopup", confirmDelete) })
+				EngineHost.SetField(gallery, field.Item1, field.Item2);
+			ToggleControl toggles = root.AddComponent<ToggleControl>();
+			PhotoToggleButtonController toggleButtons = root.AddComponent<PhotoToggleButtonController>();
+			foreach (MonoBehaviour toggle in new MonoBehaviour[] { toggles, toggleButtons })
+			{
+				EngineHost.SetField(toggle, "allButton", all);
+				EngineHost.SetField(toggle, "favButton", favs);
+				EngineHost.SetField(toggle, "activeColorBlock", active);
+			}
+			select.onClick.AddListener(scene.ToggleSelectState);
+			fav.onClick.AddListener(() => gallery.SetFavorite(true));
+			share.onClick.AddListener(gallery.shareSelected);
+			delete.onClick.AddListener(gallery.DeleteButton_Click);
+			confirmDelete.onClick.AddListener(gallery.DeleteSelected);
+			all.onClick.AddListener(gallery.DisplayAll);
+			favs.onClick.AddListener(gallery.DisplayFavorites);
+			foreach (Transform child in root.transform)
+				child.gameObject.SetActive(!new[] { "Fav", "Share", "Delete", "ConfirmDelete" }.Contains(child.name));
+			root.SetActive(true);
+			EngineHost.Frame();
+		}
+
+		static GameObject Child(string name, Transform parent)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent);
+			return go;
+		}
+
+		static Button Button(string name, GameObject root)
+		{
+			return Make(name, root.transform).AddComponent<Button>();
+		}
+
+		public GalleryElement[] Cells { get { return content.GetComponentsInChildren<GalleryElement>(true); } }
+
+		public GalleryElement Cell(string uniquePhotoID)
+		{
+			return Cells.First(c => c.photoModel.uniquePhotoID == uniquePhotoID);
+		}
+
+		// A tap on a cell, as its Button would.
+		public void Tap(string uniquePhotoID)
+		{
+			Cell(uniquePhotoID).GetComponent<Button>().onClick.Invoke();
+		}
+	}
+
+	// The user's photos as the server's GetGallery answers them.
+	static JSONObject ServerGallery()
+	{
+		using (HttpClient client = new HttpClient())
+		{
+			string body = "{\"UserData\":{\"Email\":\"" + Harness.RepEmail + "\",\"Credential\":\"" + Harness.RepPasscode + "\"}}";
+			HttpResponseMessage response = client.PostAsync(Environment.GetEnvironmentVariable("UNITY_WWW_SERVER") + "/v3WS/v3SyncWS.asmx/GetGallery",
+				new StringContent(body, Encoding.UTF8, "application/json")).Result;
+			return new JSONObject(response.Content.ReadAsStringAsync().Result).GetField("d");
+		}
+	}
+
+	static bool ServerFavorite(string uniquePhotoID)
+	{
+		JSONObject entry;
+		Assert.True(ServerGallery().TryGetElementContaining("UniquePhotoID", uniquePhotoID, out entry));
+		return entry.GetField("Favorite").b;
+	}
+
+	[Fact]
+	public void GallerySelectsFavoritesDeletesAndShares()
+	{
+		Harness.Reset();
+		Assert.Equal("Home", Harness.StartAs(Harness.RepEmail, Harness.RepPasscode));
+		string a = Save("LTX"), b = Save("ADX"), c = Save("FMX-20");
+		Push();
+
+		GalleryScene view = new GalleryScene(Holder.ImageGallery);
+		Assert.Equal(3, view.Cells.Length);
+		Assert.All(view.Cells, cell => Assert.NotNull(cell.image.sprite));
+		view.select.onClick.Invoke();
+		Assert.Equal("Cancel", view.selectText.text);
+		Assert.True(view.fav.gameObject.activeSelf && view.share.gameObject.activeSelf && view.delete.gameObject.activeSelf);
+		Assert.All(view.Cells, cell => Assert.True(cell.selectedImage.enabled));
+		view.Tap(a);
+		view.Tap(b);
+		view.Tap(b);
+		Assert.Equal(new[] { a }, view.Cells.Where(cell => cell.isSelected).Select(cell => cell.photoModel.uniquePhotoID));
+		view.fav.onClick.Invoke();
+		Assert.True(Photo(a).favorite && view.Cell(a).favoriteImage.enabled);
+
+		// Deleting the selected photo, after the favourite tap, takes it off the phone and the server.
+		view.Tap(a);
+		view.Tap(b);
+		view.delete.onClick.Invoke();
+		Assert.True(view.confirmDelete.gameObject.activeSelf);
+		view.confirmDelete.onClick.Invoke();
+		EngineHost.Frame();
+		Assert.Equal(new[] { a, c }, view.Cells.Select(cell => cell.photoModel.uniquePhotoID));
+		Assert.Null(Photo(b));
+		Assert.Empty(Directory.GetFiles(Path.Combine(Harness.DataPath, Harness.RepEmail), b + "*"));
+		view.select.onClick.Invoke();
+		Assert.Equal("Select", view.selectText.text);
+		// The Fav view shows the favourites only; the toggles colour the active button.
+		view.favs.onClick.Invoke();
+		Assert.Equal(new[] { a }, view.Cells.Where(cell => cell.gameObject.activeSelf).Select(cell => cell.photoModel.uniquePhotoID));
+		Assert.Equal(view.active, view.favs.colors);
+		Assert.NotEqual(view.active, view.all.colors);
+		view.all.onClick.Invoke();
+		Assert.All(view.Cells, cell => Assert.True(cell.gameObject.activeSelf));
+		Assert.Equal(view.active, view.all.colors);
+		Assert.NotEqual(view.active, view.favs.colors);
+
+		Push();
+		Assert.True(ServerFavorite(a));
+		Assert.False(ServerGallery().TryGetElementContaining("UniquePhotoID", b, out _));
+
+		// A tap outside select mode enlarges the photo; its favourite button flips that one; back dismisses it.
+		view.Tap(c);
+		Assert.Equal(c, view.scene.uniquePhotoIdEnlarged);
+		Assert.Equal(64, view.largeImage.sprite.texture.width);
+		Assert.Contains("EnlargeImage", view.animator.firedTriggers);
+		view.fav.onClick.Invoke();
+		Assert.True(Photo(c).favorite);
+		Assert.True(Photo(a).favorite);
+		view.share.onClick.Invoke();
+		Assert.Equal(new[] { c }, TheHolder().ImageList);
+		view.back.onClick.Invoke();
+		Assert.False(view.scene.isEnlarged);
+		Assert.Contains("Dismiss", view.animator.firedTriggers);
+		Push();
+		Assert.True(ServerFavorite(c));
+
+		// Choosing photos for a share: the "SnapShot" level queues them and returns to the last level.
+		PlayerPrefs.SetString(Holder.LastLevel, "Customize");
+		TheHolder().ImageList.Clear();
+		view = new GalleryScene("SnapShot");
+		view.select.onClick.Invoke();
+		view.Tap(a);
+		view.Tap(c);
+		view.share.onClick.Invoke();
+		EngineHost.Frame();
+		Assert.Equal(new[] { a, c }, TheHolder().ImageList);
+		Assert.Equal(Holder.Success, PlayerPrefs.GetString(Holder.SnapTest));
+		Assert.Equal("Customize", Application.loadedLevelName);
+		PlayerPrefs.DeleteKey(Holder.SnapTest);
+		view = new GalleryScene("SnapShot");
+		view.gallery.backToShare();
+		EngineHost.Frame();
+		Assert.Empty(TheHolder().ImageList);
+		Assert.Equal("Customize", Application.loadedLevelName);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }
