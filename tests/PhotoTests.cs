@@ -73,18 +73,16 @@ public class PhotoTests
 
 		Snap();
 		PhotoReview review = ReviewScene();
-		GUITexture shown = GameObject.Find("Background").GetComponent<GUITexture>();
 		shot = SingletonStore<SingletonManager>.Instance.screenshotTexture;
-		Assert.Same(shot, shown.texture);
+		Assert.Same(shot, GameObject.Find("Background").GetComponent<GUITexture>().texture);
 		review.SaveButton_Click();
 		Assert.Equal("Customize", Application.loadedLevelName);
 		Assert.Equal(Holder.Success, PlayerPrefs.GetString(Holder.ScreenCaptureCheck));
 		Assert.Equal(Screen.width / 2, shot.width);
 		PhotoModel photo = Assert.Single(AssetManager.Instance.GetPhotoList());
 		Assert.Equal(new[] { "LTX", "Black", "White", "Stripes", "Foam" }, new[] { photo.dispenserName, photo.fasciaColor, photo.cabColor, photo.pattern, photo.formula });
-		string folder = Path.Combine(Harness.DataPath, Harness.RepEmail);
+		Assert.True(File.Exists(Path.Combine(Harness.DataPath, Harness.RepEmail, photo.filename)));
 		Assert.Equal(Screen.width / 2, AssetManager.Instance.GetPhoto(photo.uniquePhotoID).width);
-		Assert.True(File.Exists(Path.Combine(folder, photo.filename)));
 		Assert.Equal(Screen.width / 4, AssetManager.Instance.GetPhotoThumbnail(photo.uniquePhotoID).width);
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -126,7 +124,7 @@ public class PhotoTests
 
 		Harness.NewInstall();
 		Assert.Equal("Home", Harness.StartAs(Harness.RepEmail, Harness.RepPasscode));
-		Assert.Equal(new[] { early, kept }, AssetManager.Instance.GetPhotoList().Select(p => p.uniquePhotoID).OrderBy(id => id == kept));
+		Assert.Equal(new[] { kept, early }.OrderBy(id => id), AssetManager.Instance.GetPhotoList().Select(p => p.uniquePhotoID).OrderBy(id => id));
 		Assert.True(Photo(kept).favorite && Photo(early).favorite);
 		Assert.Equal("FMX-20", Photo(early).dispenserName);
 		Texture2D synced = AssetManager.Instance.GetPhoto(kept);
@@ -143,7 +141,7 @@ public class PhotoTests
 		public Animator animator;
 		public Text selectText;
 		public Image largeImage;
-		public Button back, select, fav, share, delete, confirmDelete, all, favs;
+		public Button back, select, fav, share, delete, confirmDelete, all, favs, all2, favs2;
 		public Scrollbar scrollbar;
 		public GameObject content;
 		public ColorBlock active = new ColorBlock { normalColor = Color.gray };
@@ -154,11 +152,12 @@ public class PhotoTests
 			GameObject prefab = new GameObject("Cell");
 			prefab.AddComponent<Button>();
 			GalleryElement cell = prefab.AddComponent<GalleryElement>();
-			cell.image = Child("Thumb", prefab.transform).AddComponent<Image>();
-			cell.favoriteImage = Child("FavIcon", prefab.transform).AddComponent<Image>();
-			cell.selectedImage = Child("SelectIcon", prefab.transform).AddComponent<Image>();
+			GameObject Child(string name) { GameObject go = new GameObject(name); go.transform.SetParent(prefab.transform); return go; }
+			cell.image = Child("Thumb").AddComponent<Image>();
+			cell.favoriteImage = Child("FavIcon").AddComponent<Image>();
+			cell.selectedImage = Child("SelectIcon").AddComponent<Image>();
 			cell.favoriteImage.enabled = cell.selectedImage.enabled = false;
-			Child("Date", prefab.transform).AddComponent<Text>();
+			Child("Date").AddComponent<Text>();
 			EngineHost.SetField(cell, "activeColor", Color.white);
 			EngineHost.SetField(cell, "inactiveColor", Color.gray);
 			EngineHost.MakePrefab(prefab);
@@ -172,14 +171,10 @@ public class PhotoTests
 			largeImage = Make("LargeImage", root.transform).AddComponent<Image>();
 			selectText = Make("SelectText", root.transform).AddComponent<Text>();
 			scrollbar = Make("Scrollbar", root.transform).AddComponent<Scrollbar>();
-			back = Button("Back", root);
-			select = Button("Select", root);
-			fav = Button("Fav", root);
-			share = Button("Share", root);
-			delete = Button("Delete", root);
-			confirmDelete = Button("ConfirmDelete", root);
-			all = Button("All", root);
-			favs = Button("Favs", root);
+			scrollbar.value = 1f;
+			Button Button(string name) { return Make(name, root.transform).AddComponent<Button>(); }
+			(back, select, fav, share, delete) = (Button("Back"), Button("Select"), Button("Fav"), Button("Share"), Button("Delete"));
+			(confirmDelete, all, favs, all2, favs2) = (Button("ConfirmDelete"), Button("All"), Button("Favs"), Button("All2"), Button("Favs2"));
 			Make("DeleteButtonX", root.transform).AddComponent<Image>();
 			foreach (var field in new (string, object)[] { ("animator", animator), ("largeImage", largeImage), ("galleryController", gallery),
 				("selectButtonText", selectText), ("backButton", back), ("favButton", fav.gameObject), ("shareButton", share.gameObject),
@@ -188,12 +183,11 @@ public class PhotoTests
 			foreach (var field in new (string, object)[] { ("contentObject", content), ("galleryElementPrefab", prefab), ("sceneController", scene),
 				("scrollbar", scrollbar), ("deleteButton", delete), ("favButton", fav), ("shareButton", share), ("deletePopup", confirmDelete) })
 				EngineHost.SetField(gallery, field.Item1, field.Item2);
-			ToggleControl toggles = root.AddComponent<ToggleControl>();
-			PhotoToggleButtonController toggleButtons = root.AddComponent<PhotoToggleButtonController>();
-			foreach (MonoBehaviour toggle in new MonoBehaviour[] { toggles, toggleButtons })
+			foreach (var (toggle, allButton, favButton) in new[] { ((MonoBehaviour)root.AddComponent<ToggleControl>(), all, favs),
+				(root.AddComponent<PhotoToggleButtonController>(), all2, favs2) })
 			{
-				EngineHost.SetField(toggle, "allButton", all);
-				EngineHost.SetField(toggle, "favButton", favs);
+				EngineHost.SetField(toggle, "allButton", allButton);
+				EngineHost.SetField(toggle, "favButton", favButton);
 				EngineHost.SetField(toggle, "activeColorBlock", active);
 			}
 			select.onClick.AddListener(scene.ToggleSelectState);
@@ -207,18 +201,6 @@ public class PhotoTests
 				child.gameObject.SetActive(!new[] { "Fav", "Share", "Delete", "ConfirmDelete" }.Contains(child.name));
 			root.SetActive(true);
 			EngineHost.Frame();
-		}
-
-		static GameObject Child(string name, Transform parent)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent);
-			return go;
-		}
-
-		static Button Button(string name, GameObject root)
-		{
-			return Make(name, root.transform).AddComponent<Button>();
 		}
 
 		public GalleryElement[] Cells { get { return content.GetComponentsInChildren<GalleryElement>(true); } }
@@ -235,23 +217,18 @@ public class PhotoTests
 		}
 	}
 
-	// The user's photos as the server's GetGallery answers them.
-	static JSONObject ServerGallery()
+	// The photo's entry in the server's GetGallery answer, or null.
+	static JSONObject ServerPhoto(string uniquePhotoID)
 	{
+		string body = "{\"UserData\":{\"Email\":\"" + Harness.RepEmail + "\",\"Credential\":\"" + Harness.RepPasscode + "\"}}";
 		using (HttpClient client = new HttpClient())
 		{
-			string body = "{\"UserData\":{\"Email\":\"" + Harness.RepEmail + "\",\"Credential\":\"" + Harness.RepPasscode + "\"}}";
 			HttpResponseMessage response = client.PostAsync(Environment.GetEnvironmentVariable("UNITY_WWW_SERVER") + "/v3WS/v3SyncWS.asmx/GetGallery",
 				new StringContent(body, Encoding.UTF8, "application/json")).Result;
-			return new JSONObject(response.Content.ReadAsStringAsync().Result).GetField("d");
+			JSONObject entry;
+			new JSONObject(response.Content.ReadAsStringAsync().Result).GetField("d").TryGetElementContaining("UniquePhotoID", uniquePhotoID, out entry);
+			return entry;
 		}
-	}
-
-	static bool ServerFavorite(string uniquePhotoID)
-	{
-		JSONObject entry;
-		Assert.True(ServerGallery().TryGetElementContaining("UniquePhotoID", uniquePhotoID, out entry));
-		return entry.GetField("Favorite").b;
 	}
 
 	[Fact]
@@ -290,17 +267,17 @@ public class PhotoTests
 		Assert.Equal("Select", view.selectText.text);
 		// The Fav view shows the favourites only; the toggles colour the active button.
 		view.favs.onClick.Invoke();
+		view.favs2.onClick.Invoke();
 		Assert.Equal(new[] { a }, view.Cells.Where(cell => cell.gameObject.activeSelf).Select(cell => cell.photoModel.uniquePhotoID));
-		Assert.Equal(view.active, view.favs.colors);
-		Assert.NotEqual(view.active, view.all.colors);
+		Assert.Equal(new[] { false, true, false, true }, new[] { view.all, view.favs, view.all2, view.favs2 }.Select(b => b.colors.Equals(view.active)));
 		view.all.onClick.Invoke();
+		view.all2.onClick.Invoke();
 		Assert.All(view.Cells, cell => Assert.True(cell.gameObject.activeSelf));
-		Assert.Equal(view.active, view.all.colors);
-		Assert.NotEqual(view.active, view.favs.colors);
+		Assert.Equal(new[] { true, false, true, false }, new[] { view.all, view.favs, view.all2, view.favs2 }.Select(b => b.colors.Equals(view.active)));
 
 		Push();
-		Assert.True(ServerFavorite(a));
-		Assert.False(ServerGallery().TryGetElementContaining("UniquePhotoID", b, out _));
+		Assert.True(ServerPhoto(a).GetField("Favorite").b);
+		Assert.Null(ServerPhoto(b));
 
 		// A tap outside select mode enlarges the photo; its favourite button flips that one; back dismisses it.
 		view.Tap(c);
@@ -316,13 +293,17 @@ public class PhotoTests
 		Assert.False(view.scene.isEnlarged);
 		Assert.Contains("Dismiss", view.animator.firedTriggers);
 		Push();
-		Assert.True(ServerFavorite(c));
+		Assert.True(ServerPhoto(c).GetField("Favorite").b);
+		view.back.onClick.Invoke();
+		EngineHost.Frame();
+		Assert.Equal("Home", Application.loadedLevelName);
 
 		// Choosing photos for a share: the "SnapShot" level queues them and returns to the last level.
 		PlayerPrefs.SetString(Holder.LastLevel, "Customize");
 		TheHolder().ImageList.Clear();
 		view = new GalleryScene("SnapShot");
 		view.select.onClick.Invoke();
+		Assert.False(view.fav.gameObject.activeSelf);
 		view.Tap(a);
 		view.Tap(c);
 		view.share.onClick.Invoke();
@@ -336,6 +317,41 @@ public class PhotoTests
 		EngineHost.Frame();
 		Assert.Empty(TheHolder().ImageList);
 		Assert.Equal("Customize", Application.loadedLevelName);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	static int[] Loaded(GalleryScene view)
+	{
+		return Enumerable.Range(0, view.Cells.Length).Where(i => view.Cells[i].image.sprite != null).ToArray();
+	}
+
+	[Fact]
+	public void OnScrollLoadsTheThumbnailsAroundTheVisibleCells()
+	{
+		Harness.Reset();
+		Assert.Equal("Home", Harness.StartAs(Harness.RepEmail, Harness.RepPasscode));
+		for (int i = 0; i < 3; i++)
+			Save("LTX");
+
+		// Fewer cells than the buffer: all of them stay loaded wherever the list is scrolled.
+		GalleryScene view = new GalleryScene(Holder.ImageGallery);
+		Assert.Equal(new[] { 0, 1, 2 }, Loaded(view));
+		view.scrollbar.value = 0f;
+		view.scrollbar.value = 1f;
+		Assert.Equal(new[] { 0, 1, 2 }, Loaded(view));
+
+		// More: the window (8 cells of buffer around the 4 visible) follows the scrollbar, top at 1.
+		for (int i = 0; i < 11; i++)
+			Save("ADX");
+		view = new GalleryScene(Holder.ImageGallery);
+		Assert.Equal(Enumerable.Range(0, 12), Loaded(view));
+		view.scrollbar.value = 0f;
+		Assert.Equal(Enumerable.Range(2, 12), Loaded(view));
+		view.scrollbar.value = 0.5f;
+		Assert.Equal(Enumerable.Range(0, 14), Loaded(view));
+		view.scrollbar.value = 1f;
+		Assert.Equal(Enumerable.Range(0, 12), Loaded(view));
+		Assert.True(view.Cells[13].GetComponentInChildren<Text>().text.Length > 0);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }
