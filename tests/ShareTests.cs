@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ShareTests
+{
+	// The share panel as its scenes hold it: a first recipient row shown, nine more that AddRecipient
+	// reveals, the sell-sheet menu with its cell template, and the counts' texts.
+	class Panel
+	{
+		public ShareControl control;
+		public AddRecipient adder;
+		public SellSheetMenu menu;
+		public InputField[] emails, firstNames, lastNames;
+		public Button addButton;
+		public Text photos, sheets, error;
+	}
+
+	static Holder Holder { get { return GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>(); } }
+
+	static T Child<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform);
+		return go.AddComponent<T>();
+	}
+
+	// Gives every unset object field of a component a fresh object, as the scene's wiring would.
+	static void Wire(Component target)
+	{
+		for (Type t = target.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				if (f.GetValue(target) != null || !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) continue;
+				if (f.FieldType == typeof(Texture2D)) { f.SetValue(target, new Texture2D(2, 2)); continue; }
+				GameObject go = new GameObject(f.Name);
+				go.transform.SetParent(target.transform);
+				if (f.FieldType == typeof(GameObject)) f.SetValue(target, go);
+				else if (typeof(Component).IsAssignableFrom(f.FieldType)) f.SetValue(target, go.AddComponent(f.FieldType));
+			}
+	}
+
+	static InputField[] Rows(GameObject panel, string kind)
+	{
+		return Enumerable.Range(0, 10).Select(i => {
+			InputField field = Child<InputField>(panel, kind + i);
+			field.gameObject.SetActive(i == 0);
+			return field;
+		}).ToArray();
+	}
+
+	static Panel BuildPanel(GameObject parent = null)
+	{
+		Panel p = new Panel();
+		GameObject root = new GameObject("SharePanel");
+		root.SetActive(false);
+		if (parent != null) root.transform.SetParent(parent.transform);
+		p.emails = Rows(root, "Email");
+		p.firstNames = Rows(root, "First");
+		p.lastNames = Rows(root, "Last");
+		p.addButton = Child<Button>(root, "AddRecipient");
+		Child<Text>(p.addButton.gameObject, "Label");
+		p.adder = root.AddComponent<AddRecipient>();
+		EngineHost.SetField(p.adder, "inputFieldsE", p.emails.Skip(1).ToArray());
+		EngineHost.SetField(p.adder, "inputFieldsF", p.firstNames.Skip(1).ToArray());
+		EngineHost.SetField(p.adder, "inputFieldsL", p.lastNames.Skip(1).ToArray());
+		EngineHost.SetField(p.adder, "AddRec", p.addButton);
+
+		p.control = root.AddComponent<ShareControl>();
+		Wire(p.control);
+		EngineHost.SetField(p.control, "emailFields", p.emails);
+		EngineHost.SetField(p.control, "firstNameFields", p.firstNames);
+		EngineHost.SetField(p.control, "lastNameFields", p.lastNames);
+		p.photos = (Text)Get(p.control, "photoCountText");
+		p.sheets = (Text)Get(p.control, "sellSheetCountText");
+		p.error = (Text)Get(p.control, "errorText");
+
+		GameObject cell = new GameObject("SellSheetCell");
+		SellSheetCell template = cell.AddComponent<SellSheetCell>();
+		template.sellSheetName = Child<Text>(cell, "Name");
+		template.toggle = Child<Toggle>(cell, "Toggle");
+		EngineHost.MakePrefab(cell);
+		GameObject menuObject = new GameObject("SellSheetMenu");
+		menuObject.transform.SetParent(root.transform);
+		menuObject.AddComponent<RectTransform>();
+		menuObject.AddComponent<Animator>();
+		p.menu = menuObject.AddComponent<SellSheetMenu>();
+		p.menu.sellSheetCell = cell;
+		p.menu.sellSheetListTransform = Child<Transform>(menuObject, "List");
+		p.menu.sellSheetCountText = p.sheets;
+		root.SetActive(true);
+		return p;
+	}
+
+	static object Get(object target, string field)
+	{
+		return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+	}
+
+	static void StartRep()
+	{
+		Harness.Reset();
+		Assert.Equal("Home", Harness.StartAs(Harness.RepEmail, Harness.RepPasscode));
+	}
+
+	static SellSheetCell[] Cells(Panel p)
+	{
+		return p.menu.sellSheetListTransform.GetComponentsInChildren<SellSheetCell>(true);
+	}
+
+	[Fact]
+	public void SharePanelQueuesRecipientsAndSellSheetsAndSends()
+	{
+		StartRep();
+		Panel p = BuildPanel();
+		EngineHost.Frame();
+
+		// nine more rows, one per tap; then the button is off and greyed
+		for (int i = 1; i <= 10; i++)
+		{
+			p.adder.addRecipient();
+			Assert.True(p.emails[Math.Min(i, 9)].gameObject.activeSelf);
+			Assert.Equal(i < 9, p.addButton.interactable);
+		}
+		Assert.Equal(9, Holder.countnum);
+		Assert.Equal(Color.gray, p.addButton.GetComponentInChildren<Text>().color);
+
+		// the sell-sheet menu lists GetPDFList; opening checks what is queued
+		var pdfs = AssetManager.Instance.GetPDFList();
+		SellSheetCell[] cells = Cells(p);
+		Assert.True(pdfs.Count >= 2);
+		Assert.Equal(pdfs.Select(x => x.pdfID), cells.Select(c => c.sellSheetId));
+		Holder.PDFList.Add(pdfs[0].pdfID);
+		Holder.pdfUrlList.Add(pdfs[0].pdfUrl);
+		p.menu.OpenSellSheetMenu();
+		Assert.True(p.menu.GetComponent<Animator>().GetBool("IsOpen"));
+		Assert.True(cells[0].toggle.isOn);
+		cells[1].toggle.isOn = true;
+		p.menu.CloseSellSheetMenu();
+		Assert.Equal(new[] { pdfs[0].pdfID, pdfs[1].pdfID }, Holder.PDFList);
+		Assert.Equal(new[] { pdfs[0].pdfUrl, pdfs[1].pdfUrl }, Holder.pdfUrlList);
+		Assert.Equal("Sell Sheet(2)", p.sheets.text);
+		p.menu.OpenSellSheetMenu();
+		p.menu.cancelShellMenu();
+		Assert.Empty(Holder.PDFList);
+		Assert.Empty(Holder.pdfUrlList);
+		Assert.Equal("Sell Sheet", p.sheets.text);
+		Assert.DoesNotContain(cells, c => c.toggle.isOn);
+
+		// a photo and a sheet queued, no recipient: an error and nothing sent
+		string photo = AssetManager.Instance.SavePhoto(new Texture2D(64, 48), "", "LTX", "White", "Black", "", "Foam");
+		Holder.ImageList.Add(photo);
+		p.menu.OpenSellSheetMenu();
+		cells[1].toggle.isOn = true;
+		p.menu.CloseSellSheetMenu();
+		p.control.UpdateDisplay();
+		Assert.Equal("Photo(1)", p.photos.text);
+		Assert.Equal("Sell Sheet(1)", p.sheets.text);
+		p.control.SendButton_Click();
+		Assert.True(p.error.gameObject.activeSelf);
+		Assert.Empty(CacheManager.Instance.ShareManager.RecentShares);
+
+		// with recipients: queued in ShareManager, in the recent shares, Holder cleared
+		p.emails[0].text = "buyer@store.example";
+		p.firstNames[0].text = "Bea";
+		p.emails[3].text = "owner@store.example";
+		p.control.SendButton_Click();
+		Assert.False(p.error.gameObject.activeSelf);
+		var shares = CacheManager.Instance.ShareManager.RecentShares;
+		Assert.Equal(2, shares.Count);
+		Assert.Contains(shares, s => s.pdfID == pdfs[1].pdfID && s.GetShareType() == ShareModel.ShareType.PDF);
+		Assert.Contains(shares, s => s.uniquePhotoID == photo && s.GetShareType() == ShareModel.ShareType.Photo);
+		Assert.All(shares, s => Assert.Equal(new[] { "buyer@store.example", "owner@store.example" }, s.emails));
+		Assert.Contains("newMultiShare", CacheManager.Instance.ShareManager.pushBuffer.keys);
+		Assert.Empty(Holder.ImageList);
+		Assert.Empty(Holder.PDFList);
+		Assert.Empty(Holder.EmailList);
+		Assert.Equal(0, Holder.countnum);
+		Assert.Equal("Photo", p.photos.text);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+}
