@@ -184,4 +184,51 @@ public class ShareTests
 		Assert.Equal("Photo", p.photos.text);
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	// A sell sheet and a new photo shared to two recipients, as the panel's send does; returns the photo's id.
+	static string ShareSheetAndPhoto(PDFModel pdf)
+	{
+		string photo = AssetManager.Instance.SavePhoto(new Texture2D(64, 48), "", "ADX", "Blue", "White", "", "Foam");
+		Assert.False(string.IsNullOrEmpty(AssetManager.Instance.Share(new List<string> { pdf.pdfUrl }, new List<int> { pdf.pdfID }, new List<string> { photo },
+			"Riley", "Rep", Harness.RepEmail, new List<string> { "a@store.example", "b@store.example" }, new List<string> { "Al", "Bo" },
+			new List<string> { "Ash", "Bell" }, "See these")));
+		return photo;
+	}
+
+	static bool AllSharesSent()
+	{
+		JSONObject cache = CacheManager.Instance.ShareManager.cache;
+		return cache.Count == 2 && cache.list.All(e => JSONObject.TryGetFieldBool(e, "SentToServer"));
+	}
+
+	[Fact]
+	public void PushedShareIsMailedAndSyncsToANewInstall()
+	{
+		StartRep();
+		PDFModel pdf = AssetManager.Instance.GetPDFList().Last(x => x.pdfID > 7);
+		string photo = ShareSheetAndPhoto(pdf);
+
+		Assert.True(EngineHost.RunUntil(AllSharesSent, 2000));
+		Assert.True(EngineHost.RunUntil(() => CacheManager.Instance.ShareManager.pushBuffer.Count == 0, 50));
+		string saved = File.ReadAllText(Path.Combine(CacheManager.GetBaseUserPath(), "RecentShares.cache"));
+		Assert.Contains("\"SentToServer\":true", saved);
+		string screenshotUrl = CacheManager.Instance.PhotoManager.Photos.Single().screenshotUrl;
+		Assert.False(string.IsNullOrEmpty(screenshotUrl));
+		foreach (string to in new[] { "a@store.example", "b@store.example" })
+		{
+			var mail = Harness.Server.Emails.Single(m => m.To == to);
+			Assert.Contains(pdf.pdfUrl, mail.Body);
+			Assert.Contains(screenshotUrl, mail.Body);
+			Assert.Contains("See these", mail.Body);
+		}
+
+		Harness.NewInstall();
+		Assert.Equal("Home", Harness.StartAs(Harness.RepEmail, Harness.RepPasscode));
+		var shares = AssetManager.Instance.GetShareList();
+		Assert.Equal(2, shares.Count);
+		Assert.Contains(shares, s => s.GetShareType() == ShareModel.ShareType.PDF && s.pdfID == pdf.pdfID);
+		Assert.Contains(shares, s => s.GetShareType() == ShareModel.ShareType.Photo && s.uniquePhotoID == photo && s.photoUrl == screenshotUrl);
+		Assert.All(shares, s => Assert.Equal(new[] { "Al", "Bo" }, s.firstNames));
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
