@@ -39,6 +39,14 @@ public class PhotoReview : MonoBehaviour
         filePath = AssetManager.Instance.SavePhoto (texture, holder.sharePhotoData.brandName, holder.sharePhotoData.dispenserName, 
         	holder.sharePhotoData.fasciaColor, holder.sharePhotoData.cabColor, holder.sharePhotoData.pattern, holder.sharePhotoData.formula);
 
+        // In the share preview the saved photo is queued, and the last level opens the share panel.
+        if (Application.loadedLevelName == "SharePreview")
+        {
+            holder.ImageList.Add(filePath);
+            PlayerPrefs.SetString(Holder.ShareCaptureCheck, Holder.Success);
+            PlayerPrefs.SetString(Holder.ShareTest, Holder.Success);
+        }
+
         if (File.Exists(Application.persistentDataPath + "/" + SingletonStore<SingletonManager>.Instance.filename ))
         {
             // The first seven characters of pathToImage are dropped before the gallery copy.

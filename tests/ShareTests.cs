@@ -231,4 +231,77 @@ public class ShareTests
 		Assert.All(shares, s => Assert.Equal(new[] { "Al", "Bo" }, s.firstNames));
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	// The "Customize" level as it loads: CustomizeScene, the menus' managers, a system button, the
+	// camera and the share panel; returns the scene and its panel.
+	static CustomizeScene LoadCustomize(out Panel panel)
+	{
+		Application.LoadLevel("Customize");
+		GameObject scene = new GameObject("CustomizeScene");
+		scene.SetActive(false);
+		CustomizeScene customize = scene.AddComponent<CustomizeScene>();
+		GameObject menus = Child<Transform>(scene, "MenuController").gameObject;
+		SoapListManagerCu soaps = menus.AddComponent<SoapListManagerCu>();
+		ColorListManagerCu colors = menus.AddComponent<ColorListManagerCu>();
+		PatternListManagerCu patterns = menus.AddComponent<PatternListManagerCu>();
+		colors.customizeScene = patterns.customizeScene = customize;
+		SystemButtonCu system = Child<SystemButtonCu>(scene, "SystemButton");
+		system.customizeScene = scene;
+		system.menuController = menus;
+		system.camera = Child<CameraController>(scene, "Camera").gameObject;
+		panel = BuildPanel(scene);
+		EngineHost.SetField(customize, "aSystemButton", system);
+		EngineHost.SetField(customize, "patternList", patterns);
+		EngineHost.SetField(customize, "colorList", colors);
+		EngineHost.SetField(customize, "soapList", soaps);
+		EngineHost.SetField(customize, "shareControl", panel.control);
+		foreach (Component c in new Component[] { customize, soaps, colors, patterns, system })
+			Wire(c);
+		scene.SetActive(true);
+		EngineHost.Frame();
+		return customize;
+	}
+
+	[Fact]
+	public void CaptureToShareOpensTheSharePanelOnCustomize()
+	{
+		StartRep();
+		Application.LoadLevel("Customize");
+		Holder.sharePhotoData = new SharePhotoData("LTX", "White", "Black", "Stripes", "Foam");
+		ScreenshotCaptureControllerCu capture = new GameObject("Capture").AddComponent<ScreenshotCaptureControllerCu>();
+		capture.screenshotName = "Screenshot.png";
+		capture.ShareButton_Click();
+		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "SharePreview", 100));
+
+		// the share preview shows the capture; its share button saves it and goes back
+		GameObject preview = new GameObject("PhotoReview");
+		preview.SetActive(false);
+		PhotoReview review = preview.AddComponent<PhotoReview>();
+		GUITexture background = Child<GUITexture>(preview, "Background");
+		review.backgroundImageGO = background.gameObject;
+		background.gameObject.AddComponent<BackgroundImageSizeScript>();
+		preview.SetActive(true);
+		EngineHost.Frame();
+		Assert.Same(SingletonStore<SingletonManager>.Instance.screenshotTexture, background.texture);
+		review.SaveButton_Click();
+		Assert.Equal("Customize", Application.loadedLevelName);
+		string photo = Holder.ImageList.Single();
+		Assert.Contains(AssetManager.Instance.GetPhotoList(), x => x.uniquePhotoID == photo && x.dispenserName == "LTX" && x.formula == "Foam");
+		Assert.Equal(Holder.Success, PlayerPrefs.GetString(Holder.ShareCaptureCheck));
+		Assert.Equal(Holder.Success, PlayerPrefs.GetString(Holder.ShareTest));
+
+		// a logged-in user gets the panel with the photo queued
+		Panel panel;
+		CustomizeScene customize = LoadCustomize(out panel);
+		Assert.Equal("Photo(1)", panel.photos.text);
+		Assert.False(((Button)Get(customize, "popupButton")).gameObject.activeSelf);
+		Assert.Contains("Share", ((Animator)Get(customize, "shareAnimator")).firedTriggers);
+
+		// the default user gets the log-in popup
+		CacheManager.Instance.LogoutUser();
+		customize = LoadCustomize(out panel);
+		Assert.True(((Button)Get(customize, "popupButton")).gameObject.activeSelf);
+		Assert.Equal("", panel.photos.text);
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
