@@ -304,4 +304,84 @@ public class ShareTests
 		Assert.Equal("", panel.photos.text);
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	[Fact]
+	public void ShareHistoryListsSelectsEnlargesAndReshares()
+	{
+		StartRep();
+		PDFModel pdf = AssetManager.Instance.GetPDFList().Last(x => x.pdfID > 7);
+		string photo = ShareSheetAndPhoto(pdf);
+
+		Application.LoadLevel("ShareHistory");
+		GameObject scene = new GameObject("ShareHistory");
+		scene.SetActive(false);
+		GameObject cell = new GameObject("HistoryElement");
+		HistoryElement template = cell.AddComponent<HistoryElement>();
+		template.image = Child<Image>(cell, "Image");
+		template.favoriteImage = Child<Image>(cell, "Favorite");
+		template.selectedImage = Child<Image>(cell, "Selected");
+		foreach (string text in new[] { "dateText", "emailText", "notesText" })
+			EngineHost.SetField(template, text, Child<Text>(cell, text));
+		GameObject enlarged = new GameObject("ShareImage");
+		enlarged.AddComponent<Image>();
+		ShareGallery gallery = Child<ShareGallery>(scene, "Gallery");
+		EngineHost.SetField(gallery, "historyElementPrefab", EngineHost.MakePrefab(cell));
+		ShareHistoryController history = scene.AddComponent<ShareHistoryController>();
+		Panel panel = BuildPanel(scene);
+		EngineHost.SetField(history, "galleryController", gallery);
+		EngineHost.SetField(history, "shareControl", panel.control);
+		EngineHost.SetField(history, "shareImagePrefab", EngineHost.MakePrefab(enlarged));
+		Wire(gallery);
+		Wire(history);
+		scene.SetActive(true);
+		EngineHost.Frame();
+
+		// the verified shares with their thumbnails, recipients and notes
+		Assert.Equal(2, gallery.historyElements.Count);
+		Assert.All(gallery.historyElements, e => Assert.NotNull(e.image.sprite));
+		HistoryElement sheet = gallery.historyElements.Single(e => e.uniquePhotoId == "");
+		HistoryElement shot = gallery.historyElements.Single(e => e.uniquePhotoId == photo);
+		Assert.Equal(pdf.pdfID, sheet.pdfId);
+		Assert.Equal("a@store.example, b@store.example", ((Text)Get(shot, "emailText")).text);
+		Assert.Equal("See these", ((Text)Get(sheet, "notesText")).text);
+
+		// select mode: icons, taps select, the favourite toggles, the share button queues both kinds
+		history.ToggleSelectState();
+		Assert.Equal("Cancel", ((Text)Get(history, "selectButtonText")).text);
+		Assert.True(((GameObject)Get(history, "shareButton")).activeSelf);
+		Assert.All(gallery.historyElements, e => Assert.True(e.selectedImage.enabled));
+		sheet.GetComponent<Button>().onClick.Invoke();
+		shot.GetComponent<Button>().onClick.Invoke();
+		Assert.True(sheet.isSelected && shot.isSelected);
+		gallery.SetFavorite(true);
+		Assert.True(sheet.favoriteImage.enabled && shot.favoriteImage.enabled);
+		gallery.SetFavorite(true);
+		Assert.False(sheet.favoriteImage.enabled || shot.favoriteImage.enabled);
+		history.shareButton_Click();
+		Assert.Equal(new[] { pdf.pdfID }, Holder.PDFList);
+		Assert.Equal(new[] { pdf.pdfUrl }, Holder.pdfUrlList);
+		Assert.Equal(new[] { photo }, Holder.ImageList);
+		Assert.Equal("Sell Sheet(1)", panel.sheets.text);
+		Assert.Contains("Share", ((Animator)Get(history, "shareAnimator")).firedTriggers);
+
+		// out of select mode a tap enlarges a photo share (not a sheet); sharing then takes that photo
+		Holder.Clear();
+		history.ToggleSelectState();
+		Assert.False(((GameObject)Get(history, "shareButton")).activeSelf);
+		sheet.GetComponent<Button>().onClick.Invoke();
+		Assert.False(history.isEnlarged);
+		shot.GetComponent<Button>().onClick.Invoke();
+		Assert.True(history.isEnlarged);
+		Assert.NotNull(((GameObject)Get(history, "shareEnlargeContent")).GetComponentInChildren<Image>().sprite);
+		history.shareButton_Click();
+		Assert.Equal(new[] { photo }, Holder.ImageList);
+		Assert.Empty(Holder.PDFList);
+		Button back = (Button)Get(history, "backButton");
+		back.onClick.Invoke();
+		Assert.False(history.isEnlarged);
+		Assert.Equal(new[] { "Show", "Dismiss" }, ((Animator)Get(history, "animator")).firedTriggers);
+		back.onClick.Invoke();
+		Assert.Contains("Dismiss", ((Animator)Get(history, "pageAnimator")).firedTriggers);
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
