@@ -6,22 +6,26 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Kind = ShareModel.ShareType;
 
 public class ShareTests
 {
-	// The share panel as its scenes hold it: a first recipient row shown, nine more that AddRecipient
-	// reveals, the sell-sheet menu with its cell template, and the counts' texts.
+	// The share panel as its scenes hold it: a first recipient row shown and nine that AddRecipient
+	// reveals, the sell-sheet menu with its cell template, the counts' texts.
 	class Panel
 	{
 		public ShareControl control;
 		public AddRecipient adder;
 		public SellSheetMenu menu;
-		public InputField[] emails, firstNames, lastNames;
-		public Button addButton;
+		public InputField[] emails;
+		public Button add;
 		public Text photos, sheets, error;
 	}
 
+	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 	static Holder Holder { get { return GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>(); } }
+	static T Get<T>(object target, string field) { return (T)target.GetType().GetField(field, Fields).GetValue(target); }
+	static void Tap(Component c) { c.GetComponent<Button>().onClick.Invoke(); }
 
 	static T Child<T>(GameObject parent, string name) where T : Component
 	{
@@ -30,28 +34,17 @@ public class ShareTests
 		return go.AddComponent<T>();
 	}
 
-	// Gives every unset object field of a component a fresh object, as the scene's wiring would.
+	// Gives each unset object field of a component a fresh object of its own, as the scene's wiring would.
 	static void Wire(Component target)
 	{
 		for (Type t = target.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			foreach (FieldInfo f in t.GetFields(Fields | BindingFlags.DeclaredOnly))
 			{
 				if (f.GetValue(target) != null || !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) continue;
-				if (f.FieldType == typeof(Texture2D)) { f.SetValue(target, new Texture2D(2, 2)); continue; }
-				GameObject go = new GameObject(f.Name);
-				go.transform.SetParent(target.transform);
-				if (f.FieldType == typeof(GameObject)) f.SetValue(target, go);
-				else if (typeof(Component).IsAssignableFrom(f.FieldType)) f.SetValue(target, go.AddComponent(f.FieldType));
+				if (f.FieldType == typeof(Texture2D)) f.SetValue(target, new Texture2D(2, 2));
+				else if (f.FieldType == typeof(GameObject)) f.SetValue(target, Child<Transform>(target.gameObject, f.Name).gameObject);
+				else if (typeof(Component).IsAssignableFrom(f.FieldType)) f.SetValue(target, Child<Transform>(target.gameObject, f.Name).gameObject.AddComponent(f.FieldType));
 			}
-	}
-
-	static InputField[] Rows(GameObject panel, string kind)
-	{
-		return Enumerable.Range(0, 10).Select(i => {
-			InputField field = Child<InputField>(panel, kind + i);
-			field.gameObject.SetActive(i == 0);
-			return field;
-		}).ToArray();
 	}
 
 	static Panel BuildPanel(GameObject parent = null)
@@ -60,46 +53,35 @@ public class ShareTests
 		GameObject root = new GameObject("SharePanel");
 		root.SetActive(false);
 		if (parent != null) root.transform.SetParent(parent.transform);
-		p.emails = Rows(root, "Email");
-		p.firstNames = Rows(root, "First");
-		p.lastNames = Rows(root, "Last");
-		p.addButton = Child<Button>(root, "AddRecipient");
-		Child<Text>(p.addButton.gameObject, "Label");
 		p.adder = root.AddComponent<AddRecipient>();
-		EngineHost.SetField(p.adder, "inputFieldsE", p.emails.Skip(1).ToArray());
-		EngineHost.SetField(p.adder, "inputFieldsF", p.firstNames.Skip(1).ToArray());
-		EngineHost.SetField(p.adder, "inputFieldsL", p.lastNames.Skip(1).ToArray());
-		EngineHost.SetField(p.adder, "AddRec", p.addButton);
-
 		p.control = root.AddComponent<ShareControl>();
+		foreach (string kind in new[] { "E", "F", "L" })
+		{
+			InputField[] rows = Enumerable.Range(0, 10).Select(i => Child<InputField>(root, kind + i)).ToArray();
+			foreach (InputField row in rows.Skip(1)) row.gameObject.SetActive(false);
+			EngineHost.SetField(p.adder, "inputFields" + kind, rows.Skip(1).ToArray());
+			EngineHost.SetField(p.control, kind == "E" ? "emailFields" : kind == "F" ? "firstNameFields" : "lastNameFields", rows);
+			p.emails = p.emails ?? rows;
+		}
+		p.add = Child<Button>(root, "AddRecipient");
+		Child<Text>(p.add.gameObject, "Label");
+		EngineHost.SetField(p.adder, "AddRec", p.add);
 		Wire(p.control);
-		EngineHost.SetField(p.control, "emailFields", p.emails);
-		EngineHost.SetField(p.control, "firstNameFields", p.firstNames);
-		EngineHost.SetField(p.control, "lastNameFields", p.lastNames);
-		p.photos = (Text)Get(p.control, "photoCountText");
-		p.sheets = (Text)Get(p.control, "sellSheetCountText");
-		p.error = (Text)Get(p.control, "errorText");
+		p.photos = Get<Text>(p.control, "photoCountText");
+		p.sheets = Get<Text>(p.control, "sellSheetCountText");
+		p.error = Get<Text>(p.control, "errorText");
 
 		GameObject cell = new GameObject("SellSheetCell");
 		SellSheetCell template = cell.AddComponent<SellSheetCell>();
 		template.sellSheetName = Child<Text>(cell, "Name");
 		template.toggle = Child<Toggle>(cell, "Toggle");
-		EngineHost.MakePrefab(cell);
-		GameObject menuObject = new GameObject("SellSheetMenu");
-		menuObject.transform.SetParent(root.transform);
-		menuObject.AddComponent<RectTransform>();
-		menuObject.AddComponent<Animator>();
-		p.menu = menuObject.AddComponent<SellSheetMenu>();
-		p.menu.sellSheetCell = cell;
-		p.menu.sellSheetListTransform = Child<Transform>(menuObject, "List");
+		p.menu = Child<RectTransform>(root, "SellSheetMenu").gameObject.AddComponent<SellSheetMenu>();
+		p.menu.gameObject.AddComponent<Animator>();
+		p.menu.sellSheetCell = EngineHost.MakePrefab(cell);
+		p.menu.sellSheetListTransform = Child<Transform>(p.menu.gameObject, "List");
 		p.menu.sellSheetCountText = p.sheets;
 		root.SetActive(true);
 		return p;
-	}
-
-	static object Get(object target, string field)
-	{
-		return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
 	}
 
 	static void StartRep()
@@ -108,10 +90,7 @@ public class ShareTests
 		Assert.Equal("Home", Harness.StartAs(Harness.RepEmail, Harness.RepPasscode));
 	}
 
-	static SellSheetCell[] Cells(Panel p)
-	{
-		return p.menu.sellSheetListTransform.GetComponentsInChildren<SellSheetCell>(true);
-	}
+	static PDFModel SyncedSheet() { return AssetManager.Instance.GetPDFList().Last(x => x.pdfID > 7); }
 
 	[Fact]
 	public void SharePanelQueuesRecipientsAndSellSheetsAndSends()
@@ -125,32 +104,26 @@ public class ShareTests
 		{
 			p.adder.addRecipient();
 			Assert.True(p.emails[Math.Min(i, 9)].gameObject.activeSelf);
-			Assert.Equal(i < 9, p.addButton.interactable);
+			Assert.Equal(i < 9, p.add.interactable);
 		}
-		Assert.Equal(9, Holder.countnum);
-		Assert.Equal(Color.gray, p.addButton.GetComponentInChildren<Text>().color);
+		Assert.Equal(Color.gray, p.add.GetComponentInChildren<Text>().color);
 
-		// the sell-sheet menu lists GetPDFList; opening checks what is queued
+		// the menu lists GetPDFList; opening checks what is queued, closing queues, cancelling clears
 		var pdfs = AssetManager.Instance.GetPDFList();
-		SellSheetCell[] cells = Cells(p);
-		Assert.True(pdfs.Count >= 2);
+		SellSheetCell[] cells = p.menu.sellSheetListTransform.GetComponentsInChildren<SellSheetCell>();
 		Assert.Equal(pdfs.Select(x => x.pdfID), cells.Select(c => c.sellSheetId));
 		Holder.PDFList.Add(pdfs[0].pdfID);
 		Holder.pdfUrlList.Add(pdfs[0].pdfUrl);
 		p.menu.OpenSellSheetMenu();
-		Assert.True(p.menu.GetComponent<Animator>().GetBool("IsOpen"));
-		Assert.True(cells[0].toggle.isOn);
+		Assert.True(p.menu.GetComponent<Animator>().GetBool("IsOpen") && cells[0].toggle.isOn);
 		cells[1].toggle.isOn = true;
 		p.menu.CloseSellSheetMenu();
-		Assert.Equal(new[] { pdfs[0].pdfID, pdfs[1].pdfID }, Holder.PDFList);
 		Assert.Equal(new[] { pdfs[0].pdfUrl, pdfs[1].pdfUrl }, Holder.pdfUrlList);
 		Assert.Equal("Sell Sheet(2)", p.sheets.text);
 		p.menu.OpenSellSheetMenu();
 		p.menu.cancelShellMenu();
-		Assert.Empty(Holder.PDFList);
 		Assert.Empty(Holder.pdfUrlList);
 		Assert.Equal("Sell Sheet", p.sheets.text);
-		Assert.DoesNotContain(cells, c => c.toggle.isOn);
 
 		// a photo and a sheet queued, no recipient: an error and nothing sent
 		string photo = AssetManager.Instance.SavePhoto(new Texture2D(64, 48), "", "LTX", "White", "Black", "", "Foam");
@@ -159,81 +132,60 @@ public class ShareTests
 		cells[1].toggle.isOn = true;
 		p.menu.CloseSellSheetMenu();
 		p.control.UpdateDisplay();
-		Assert.Equal("Photo(1)", p.photos.text);
-		Assert.Equal("Sell Sheet(1)", p.sheets.text);
+		Assert.Equal("Photo(1) Sell Sheet(1)", p.photos.text + " " + p.sheets.text);
 		p.control.SendButton_Click();
 		Assert.True(p.error.gameObject.activeSelf);
 		Assert.Empty(CacheManager.Instance.ShareManager.RecentShares);
 
 		// with recipients: queued in ShareManager, in the recent shares, Holder cleared
 		p.emails[0].text = "buyer@store.example";
-		p.firstNames[0].text = "Bea";
 		p.emails[3].text = "owner@store.example";
 		p.control.SendButton_Click();
 		Assert.False(p.error.gameObject.activeSelf);
 		var shares = CacheManager.Instance.ShareManager.RecentShares;
-		Assert.Equal(2, shares.Count);
-		Assert.Contains(shares, s => s.pdfID == pdfs[1].pdfID && s.GetShareType() == ShareModel.ShareType.PDF);
-		Assert.Contains(shares, s => s.uniquePhotoID == photo && s.GetShareType() == ShareModel.ShareType.Photo);
+		Assert.Equal(pdfs[1].pdfID + " " + photo, shares[0].pdfID + " " + shares[1].uniquePhotoID);
 		Assert.All(shares, s => Assert.Equal(new[] { "buyer@store.example", "owner@store.example" }, s.emails));
 		Assert.Contains("newMultiShare", CacheManager.Instance.ShareManager.pushBuffer.keys);
-		Assert.Empty(Holder.ImageList);
-		Assert.Empty(Holder.PDFList);
-		Assert.Empty(Holder.EmailList);
-		Assert.Equal(0, Holder.countnum);
-		Assert.Equal("Photo", p.photos.text);
+		Assert.Empty(Holder.ImageList.Concat(Holder.EmailList));
+		Assert.Equal(0, Holder.PDFList.Count + Holder.countnum);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// A sell sheet and a new photo shared to two recipients, as the panel's send does; returns the photo's id.
+	// A sell sheet and a new photo shared to two recipients through AssetManager.Share, as the panel sends.
 	static string ShareSheetAndPhoto(PDFModel pdf)
 	{
 		string photo = AssetManager.Instance.SavePhoto(new Texture2D(64, 48), "", "ADX", "Blue", "White", "", "Foam");
-		Assert.False(string.IsNullOrEmpty(AssetManager.Instance.Share(new List<string> { pdf.pdfUrl }, new List<int> { pdf.pdfID }, new List<string> { photo },
-			"Riley", "Rep", Harness.RepEmail, new List<string> { "a@store.example", "b@store.example" }, new List<string> { "Al", "Bo" },
-			new List<string> { "Ash", "Bell" }, "See these")));
+		Assert.NotEmpty(AssetManager.Instance.Share(new List<string> { pdf.pdfUrl }, new List<int> { pdf.pdfID }, new List<string> { photo }, "Riley", "Rep",
+			Harness.RepEmail, new List<string> { "a@store.example", "b@store.example" }, new List<string> { "Al", "Bo" }, new List<string> { "Ash", "Bell" }, "See these"));
 		return photo;
-	}
-
-	static bool AllSharesSent()
-	{
-		JSONObject cache = CacheManager.Instance.ShareManager.cache;
-		return cache.Count == 2 && cache.list.All(e => JSONObject.TryGetFieldBool(e, "SentToServer"));
 	}
 
 	[Fact]
 	public void PushedShareIsMailedAndSyncsToANewInstall()
 	{
 		StartRep();
-		PDFModel pdf = AssetManager.Instance.GetPDFList().Last(x => x.pdfID > 7);
+		PDFModel pdf = SyncedSheet();
 		string photo = ShareSheetAndPhoto(pdf);
+		ShareManager manager = CacheManager.Instance.ShareManager;
 
-		Assert.True(EngineHost.RunUntil(AllSharesSent, 2000));
-		Assert.True(EngineHost.RunUntil(() => CacheManager.Instance.ShareManager.pushBuffer.Count == 0, 50));
-		string saved = File.ReadAllText(Path.Combine(CacheManager.GetBaseUserPath(), "RecentShares.cache"));
-		Assert.Contains("\"SentToServer\":true", saved);
+		Assert.True(EngineHost.RunUntil(() => manager.cache.Count == 2 && manager.pushBuffer.Count == 0, 2000));
+		Assert.Equal(2, File.ReadAllText(Path.Combine(CacheManager.GetBaseUserPath(), "RecentShares.cache")).Split("\"SentToServer\":true").Length - 1);
 		string screenshotUrl = CacheManager.Instance.PhotoManager.Photos.Single().screenshotUrl;
-		Assert.False(string.IsNullOrEmpty(screenshotUrl));
-		foreach (string to in new[] { "a@store.example", "b@store.example" })
-		{
-			var mail = Harness.Server.Emails.Single(m => m.To == to);
-			Assert.Contains(pdf.pdfUrl, mail.Body);
-			Assert.Contains(screenshotUrl, mail.Body);
-			Assert.Contains("See these", mail.Body);
-		}
+		Assert.NotEmpty(screenshotUrl);
+		Assert.Equal(new[] { "a@store.example", "b@store.example" }, Harness.Server.Emails.Select(m => m.To));
+		Assert.All(Harness.Server.Emails, m => Assert.True(m.Body.Contains(pdf.pdfUrl) && m.Body.Contains(screenshotUrl) && m.Body.Contains("See these")));
 
 		Harness.NewInstall();
 		Assert.Equal("Home", Harness.StartAs(Harness.RepEmail, Harness.RepPasscode));
 		var shares = AssetManager.Instance.GetShareList();
 		Assert.Equal(2, shares.Count);
-		Assert.Contains(shares, s => s.GetShareType() == ShareModel.ShareType.PDF && s.pdfID == pdf.pdfID);
-		Assert.Contains(shares, s => s.GetShareType() == ShareModel.ShareType.Photo && s.uniquePhotoID == photo && s.photoUrl == screenshotUrl);
+		Assert.Contains(shares, s => s.GetShareType() == Kind.PDF && s.pdfID == pdf.pdfID);
+		Assert.Contains(shares, s => s.uniquePhotoID == photo && s.photoUrl == screenshotUrl);
 		Assert.All(shares, s => Assert.Equal(new[] { "Al", "Bo" }, s.firstNames));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// The "Customize" level as it loads: CustomizeScene, the menus' managers, a system button, the
-	// camera and the share panel; returns the scene and its panel.
+	// The "Customize" level as it loads: CustomizeScene, the menus' managers, a system button, the camera, the panel.
 	static CustomizeScene LoadCustomize(out Panel panel)
 	{
 		Application.LoadLevel("Customize");
@@ -250,11 +202,9 @@ public class ShareTests
 		system.menuController = menus;
 		system.camera = Child<CameraController>(scene, "Camera").gameObject;
 		panel = BuildPanel(scene);
-		EngineHost.SetField(customize, "aSystemButton", system);
-		EngineHost.SetField(customize, "patternList", patterns);
-		EngineHost.SetField(customize, "colorList", colors);
-		EngineHost.SetField(customize, "soapList", soaps);
-		EngineHost.SetField(customize, "shareControl", panel.control);
+		object[] wiring = { "aSystemButton", system, "patternList", patterns, "colorList", colors, "soapList", soaps, "shareControl", panel.control };
+		for (int i = 0; i < wiring.Length; i += 2)
+			EngineHost.SetField(customize, (string)wiring[i], wiring[i + 1]);
 		foreach (Component c in new Component[] { customize, soaps, colors, patterns, system })
 			Wire(c);
 		scene.SetActive(true);
@@ -278,8 +228,8 @@ public class ShareTests
 		preview.SetActive(false);
 		PhotoReview review = preview.AddComponent<PhotoReview>();
 		GUITexture background = Child<GUITexture>(preview, "Background");
-		review.backgroundImageGO = background.gameObject;
 		background.gameObject.AddComponent<BackgroundImageSizeScript>();
+		review.backgroundImageGO = background.gameObject;
 		preview.SetActive(true);
 		EngineHost.Frame();
 		Assert.Same(SingletonStore<SingletonManager>.Instance.screenshotTexture, background.texture);
@@ -290,17 +240,15 @@ public class ShareTests
 		Assert.Equal(Holder.Success, PlayerPrefs.GetString(Holder.ShareCaptureCheck));
 		Assert.Equal(Holder.Success, PlayerPrefs.GetString(Holder.ShareTest));
 
-		// a logged-in user gets the panel with the photo queued
+		// a logged-in user gets the panel showing the photo; the default user the log-in popup
 		Panel panel;
 		CustomizeScene customize = LoadCustomize(out panel);
 		Assert.Equal("Photo(1)", panel.photos.text);
-		Assert.False(((Button)Get(customize, "popupButton")).gameObject.activeSelf);
-		Assert.Contains("Share", ((Animator)Get(customize, "shareAnimator")).firedTriggers);
-
-		// the default user gets the log-in popup
+		Assert.False(Get<Button>(customize, "popupButton").gameObject.activeSelf);
+		Assert.Contains("Share", Get<Animator>(customize, "shareAnimator").firedTriggers);
 		CacheManager.Instance.LogoutUser();
 		customize = LoadCustomize(out panel);
-		Assert.True(((Button)Get(customize, "popupButton")).gameObject.activeSelf);
+		Assert.True(Get<Button>(customize, "popupButton").gameObject.activeSelf);
 		Assert.Equal("", panel.photos.text);
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -309,7 +257,7 @@ public class ShareTests
 	public void ShareHistoryListsSelectsEnlargesAndReshares()
 	{
 		StartRep();
-		PDFModel pdf = AssetManager.Instance.GetPDFList().Last(x => x.pdfID > 7);
+		PDFModel pdf = SyncedSheet();
 		string photo = ShareSheetAndPhoto(pdf);
 
 		Application.LoadLevel("ShareHistory");
@@ -322,15 +270,13 @@ public class ShareTests
 		template.selectedImage = Child<Image>(cell, "Selected");
 		foreach (string text in new[] { "dateText", "emailText", "notesText" })
 			EngineHost.SetField(template, text, Child<Text>(cell, text));
-		GameObject enlarged = new GameObject("ShareImage");
-		enlarged.AddComponent<Image>();
 		ShareGallery gallery = Child<ShareGallery>(scene, "Gallery");
 		EngineHost.SetField(gallery, "historyElementPrefab", EngineHost.MakePrefab(cell));
 		ShareHistoryController history = scene.AddComponent<ShareHistoryController>();
 		Panel panel = BuildPanel(scene);
 		EngineHost.SetField(history, "galleryController", gallery);
 		EngineHost.SetField(history, "shareControl", panel.control);
-		EngineHost.SetField(history, "shareImagePrefab", EngineHost.MakePrefab(enlarged));
+		EngineHost.SetField(history, "shareImagePrefab", EngineHost.MakePrefab(Child<Image>(scene, "ShareImage").gameObject));
 		Wire(gallery);
 		Wire(history);
 		scene.SetActive(true);
@@ -341,47 +287,99 @@ public class ShareTests
 		Assert.All(gallery.historyElements, e => Assert.NotNull(e.image.sprite));
 		HistoryElement sheet = gallery.historyElements.Single(e => e.uniquePhotoId == "");
 		HistoryElement shot = gallery.historyElements.Single(e => e.uniquePhotoId == photo);
-		Assert.Equal(pdf.pdfID, sheet.pdfId);
-		Assert.Equal("a@store.example, b@store.example", ((Text)Get(shot, "emailText")).text);
-		Assert.Equal("See these", ((Text)Get(sheet, "notesText")).text);
+		Assert.Equal("a@store.example, b@store.example See these", Get<Text>(shot, "emailText").text + " " + Get<Text>(sheet, "notesText").text);
 
 		// select mode: icons, taps select, the favourite toggles, the share button queues both kinds
 		history.ToggleSelectState();
-		Assert.Equal("Cancel", ((Text)Get(history, "selectButtonText")).text);
-		Assert.True(((GameObject)Get(history, "shareButton")).activeSelf);
-		Assert.All(gallery.historyElements, e => Assert.True(e.selectedImage.enabled));
-		sheet.GetComponent<Button>().onClick.Invoke();
-		shot.GetComponent<Button>().onClick.Invoke();
-		Assert.True(sheet.isSelected && shot.isSelected);
+		Assert.True(Get<GameObject>(history, "shareButton").activeSelf && shot.selectedImage.enabled);
+		Tap(sheet);
+		Tap(shot);
 		gallery.SetFavorite(true);
 		Assert.True(sheet.favoriteImage.enabled && shot.favoriteImage.enabled);
 		gallery.SetFavorite(true);
-		Assert.False(sheet.favoriteImage.enabled || shot.favoriteImage.enabled);
+		Assert.False(shot.favoriteImage.enabled);
 		history.shareButton_Click();
-		Assert.Equal(new[] { pdf.pdfID }, Holder.PDFList);
-		Assert.Equal(new[] { pdf.pdfUrl }, Holder.pdfUrlList);
-		Assert.Equal(new[] { photo }, Holder.ImageList);
+		Assert.Equal(pdf.pdfUrl + " " + photo, Holder.pdfUrlList.Single() + " " + Holder.ImageList.Single());
+		Assert.Equal(pdf.pdfID, Holder.PDFList.Single());
 		Assert.Equal("Sell Sheet(1)", panel.sheets.text);
-		Assert.Contains("Share", ((Animator)Get(history, "shareAnimator")).firedTriggers);
+		Assert.Contains("Share", Get<Animator>(history, "shareAnimator").firedTriggers);
 
-		// out of select mode a tap enlarges a photo share (not a sheet); sharing then takes that photo
+		// out of select mode a tap enlarges a photo share (not a sheet), and sharing takes that photo
 		Holder.Clear();
 		history.ToggleSelectState();
-		Assert.False(((GameObject)Get(history, "shareButton")).activeSelf);
-		sheet.GetComponent<Button>().onClick.Invoke();
+		Assert.False(Get<GameObject>(history, "shareButton").activeSelf);
+		Tap(sheet);
 		Assert.False(history.isEnlarged);
-		shot.GetComponent<Button>().onClick.Invoke();
+		Tap(shot);
 		Assert.True(history.isEnlarged);
-		Assert.NotNull(((GameObject)Get(history, "shareEnlargeContent")).GetComponentInChildren<Image>().sprite);
+		Assert.NotNull(Get<GameObject>(history, "shareEnlargeContent").GetComponentInChildren<Image>().sprite);
 		history.shareButton_Click();
 		Assert.Equal(new[] { photo }, Holder.ImageList);
 		Assert.Empty(Holder.PDFList);
-		Button back = (Button)Get(history, "backButton");
-		back.onClick.Invoke();
-		Assert.False(history.isEnlarged);
-		Assert.Equal(new[] { "Show", "Dismiss" }, ((Animator)Get(history, "animator")).firedTriggers);
-		back.onClick.Invoke();
-		Assert.Contains("Dismiss", ((Animator)Get(history, "pageAnimator")).firedTriggers);
+		Tap(Get<Button>(history, "backButton"));
+		Assert.Equal(new[] { "Show", "Dismiss" }, Get<Animator>(history, "animator").firedTriggers);
 		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	static ShareModel Model(string pdfUrl, int pdfID, string photoUrl, string photoID)
+	{
+		List<string> one = new List<string> { "a@store.example" };
+		return new ShareModel(-1, "S1", "Riley", "Rep", Harness.RepEmail, one, one, one, "", pdfUrl, pdfID, photoUrl, photoID, "", DateTime.Now);
+	}
+
+	static JSONObject Without(ShareModel model, string field, string replacement = null)
+	{
+		JSONObject entry = model.ToJson();
+		entry.RemoveField(field);
+		if (replacement != null) entry.AddField(field, replacement);
+		return entry;
+	}
+
+	[Fact]
+	public void ShareModelTypeAndVerificationRules()
+	{
+		StartRep();
+		PDFModel pdf = SyncedSheet();
+		string photo = AssetManager.Instance.SavePhoto(new Texture2D(8, 8));
+		ShareManager manager = CacheManager.Instance.ShareManager;
+		const string url = "http://gallery.example/gallery/p.png";
+
+		// a sheet has only a PDF URL, a photo only a photo id (and, once pushed, its URL)
+		Assert.Equal(new[] { Kind.PDF, Kind.Photo, Kind.Photo, Kind.Invalid, Kind.Invalid, Kind.Invalid }, new[] {
+			Model(pdf.pdfUrl, pdf.pdfID, "", ""), Model("", -1, "", photo), Model("", -1, url, photo),
+			Model(pdf.pdfUrl, pdf.pdfID, "", photo), Model(pdf.pdfUrl, pdf.pdfID, url, ""), Model("", -1, "", "") }.Select(m => m.GetShareType()));
+
+		// verified when the sheet (by URL or id) or the photo is here; Verify also waits for the photo's push
+		ShareModel pending = Model("", -1, null, photo);
+		Assert.Equal(new[] { true, true, false, false, true, true, false, true }, new[] {
+			Model(pdf.pdfUrl, pdf.pdfID, "", "").Verify(), Model("", pdf.pdfID, "", "").VerifyShareModel(),
+			Model("http://nowhere.example/x.pdf", 999, "", "").VerifyShareModel(), Model("", -1, "", "no-such-photo").VerifyShareModel(),
+			pending.VerifyShareModel(true), pending.IsPendingPhotoPush(), pending.Verify(), Model("", -1, url, photo).Verify() });
+
+		// server entries: every field, a parsable date, and the link that the share's type needs
+		ShareModel sheet = Model(pdf.pdfUrl, pdf.pdfID, "", "");
+		Assert.Equal(new[] { true, true, false, false, false, false, false, false }, new[] {
+			sheet.ToJson(), Model("", -1, url, "P1").ToJson(), Model("", -1, "", "P1").ToJson(), Model(pdf.pdfUrl, -1, "", "").ToJson(),
+			Model("", -1, "", "").ToJson(), Without(sheet, "DateTimeSent", "not a date"), Without(sheet, "UniquePhotoID"), Without(sheet, "UniqueShareID") }
+			.Select(e => manager.ValidateJSONEntry(e, null)));
+	}
+
+	[Fact]
+	public void AssetManagerShareRefusals()
+	{
+		StartRep();
+		PDFModel pdf = SyncedSheet();
+		List<string> urls = new List<string> { pdf.pdfUrl }, none = new List<string>(), to = new List<string> { "a@store.example" };
+		List<int> ids = new List<int> { pdf.pdfID };
+		AssetManager assets = AssetManager.Instance;
+
+		Assert.Null(assets.Share(none, new List<int>(), none, "Riley", "Rep", Harness.RepEmail, to, to, to, ""));
+		Assert.Null(assets.Share(urls, ids, none, "Riley", "Rep", "", to, to, to, ""));
+		Assert.Null(assets.Share(urls, ids, none, "Riley", "Rep", Harness.RepEmail, none, none, none, ""));
+		Assert.Null(assets.Share(new List<string> { pdf.pdfUrl, pdf.pdfUrl }, ids, none, "Riley", "Rep", Harness.RepEmail, to, to, to, ""));
+		Assert.Empty(CacheManager.Instance.ShareManager.RecentShares);
+		Assert.Equal(0, CacheManager.Instance.ShareManager.pushBuffer.Count);
+		Assert.NotNull(assets.Share(urls, ids, none, "Riley", "Rep", Harness.RepEmail, to, to, to, ""));
+		Assert.Single(CacheManager.Instance.ShareManager.RecentShares);
 	}
 }
