@@ -84,6 +84,7 @@ public class ColorListManagerCu : MonoBehaviour {
             patternManager = GetComponent<PatternListManagerCu>();
         }
         currentCabinet = color;
+        holder.sharePhotoData.cabColor = color;
         switch (currrentDispenser)
         {
             case "LTX":
@@ -134,6 +135,7 @@ public class ColorListManagerCu : MonoBehaviour {
         holder = GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>();
         Debug.Log("ChangeFascia: " + color);
         currentFascia = color;
+        holder.sharePhotoData.fasciaColor = color;
         if(color == "Chrome")
         {
             HandleChrome();

@@ -59,6 +59,8 @@ public class CustomizeScene : MonoBehaviour
         {
             exampleScreen.SetActive(true);
             ResetModelColors();
+            GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>().sharePhotoData =
+                new SharePhotoData(colorList.currrentDispenser, colorList.currentFascia, colorList.currentCabinet, string.Empty, string.Empty);
         }
         if (PlayerPrefs.GetString(Holder.ShareTest) == Holder.Success ||
             PlayerPrefs.GetString(Holder.SnapTest) == Holder.Success)

@@ -59,7 +59,8 @@ public class PatternListManagerCu : MonoBehaviour
     public void ChangePattern(string pattern)
     {
         currentPattern = pattern;
-        if (pattern == "None" || currrentDispenser == "FMX-20")
+        GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>().sharePhotoData.pattern = pattern;
+        if (pattern == "None" || pattern == string.Empty || currrentDispenser == "FMX-20")
         {
             SetNone();
         }

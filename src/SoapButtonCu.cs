@@ -22,6 +22,7 @@ public class SoapButtonCu : MonoBehaviour
 	        window.material.mainTexture = texture;
 	    }
 
+        GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>().sharePhotoData.formula = gameObject.name;
         customizeScene.toggleFour.isOn = false;
     }
 }

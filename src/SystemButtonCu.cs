@@ -51,6 +51,7 @@ public class SystemButtonCu : MonoBehaviour
     public void SystemToggle_Click(string name)
     {
         var holder = GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>();
+        holder.sharePhotoData.dispenserName = name;
 
         if (name == "FMX-20")
         {
