@@ -9,7 +9,7 @@ public class CustomizeTests
 	static readonly Color Active = new Color(0, 1, 0), Inactive = Color.gray;
 
 	// The "Customize" scene as it loads, wired as its inspector wires it.
-	class Scene
+	internal class Scene
 	{
 		public GameObject root, exampleScreen, patternTab, systemMenu, systemInfoMenu, colorMenu, fmxColorMenu, patternMenu, soapMenu, camera;
 		public Toggle[] tabs;
@@ -69,7 +69,7 @@ public class CustomizeTests
 			EngineHost.SetField(target, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
 	}
 
-	static Scene Load()
+	internal static Scene Load()
 	{
 		Application.LoadLevel("Customize");
 		Scene s = new Scene { holder = GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>() };
@@ -168,7 +168,7 @@ public class CustomizeTests
 	}
 
 	// Picks a system, colours, a pattern (null: none offered) and a soap as the menu cells' taps do.
-	static void Dress(Scene s, string system, int cabinet, string cabinetColour, int fascia, string fasciaColour, string pattern, string formula)
+	internal static void Dress(Scene s, string system, int cabinet, string cabinetColour, int fascia, string fasciaColour, string pattern, string formula)
 	{
 		s.systems[system].SystemToggle_Click(system);
 		s.colors.CheckmarkCabinet(cabinet);

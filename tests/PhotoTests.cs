@@ -24,10 +24,11 @@ public class PhotoTests
 		return GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>();
 	}
 
-	// The customize screen's snap button: captures and runs until "PhotoReview" is loaded.
+	// The customize screen dressed as a user would, then its snap button: captures and runs until
+	// "PhotoReview" is loaded.
 	static void Snap()
 	{
-		Application.LoadLevel("Customize");
+		CustomizeTests.Dress(CustomizeTests.Load(), "LTX", 1, "White", 1, "Blue", "Waves", "LTX Lotion");
 		GameObject ui = Make("UI");
 		ScreenshotCaptureControllerCu capture = Make("Capture").AddComponent<ScreenshotCaptureControllerCu>();
 		EngineHost.SetField(capture, "screenshotName", "Screenshot.png");
@@ -35,7 +36,6 @@ public class PhotoTests
 		ui.SetActive(true);
 		capture.gameObject.SetActive(true);
 		EngineHost.Frame();
-		TheHolder().sharePhotoData = new SharePhotoData("LTX", "Black", "White", "Stripes", "Foam");
 		capture.ScreenCaptureButton_Click();
 		Assert.False(ui.activeSelf);
 		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "PhotoReview", 100));
@@ -80,7 +80,7 @@ public class PhotoTests
 		Assert.Equal(Holder.Success, PlayerPrefs.GetString(Holder.ScreenCaptureCheck));
 		Assert.Equal(Screen.width / 2, shot.width);
 		PhotoModel photo = Assert.Single(AssetManager.Instance.GetPhotoList());
-		Assert.Equal(new[] { "LTX", "Black", "White", "Stripes", "Foam" }, new[] { photo.dispenserName, photo.fasciaColor, photo.cabColor, photo.pattern, photo.formula });
+		Assert.Equal(new[] { "LTX", "Blue", "White", "Waves", "LTX Lotion" }, new[] { photo.dispenserName, photo.fasciaColor, photo.cabColor, photo.pattern, photo.formula });
 		Assert.True(File.Exists(Path.Combine(Harness.DataPath, Harness.RepEmail, photo.filename)));
 		Assert.Equal(Screen.width / 2, AssetManager.Instance.GetPhoto(photo.uniquePhotoID).width);
 		Assert.Equal(Screen.width / 4, AssetManager.Instance.GetPhotoThumbnail(photo.uniquePhotoID).width);
