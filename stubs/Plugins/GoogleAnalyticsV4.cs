@@ -3,15 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class GoogleAnalyticsV4 : MonoBehaviour {
-	public static GoogleAnalyticsV4 instance;
-
 	// Every event logged, in order.
 	public static readonly List<(string category, string action, string label, long value)> loggedEvents =
 		new List<(string category, string action, string label, long value)>();
-
-	void Awake() {
-		instance = this;
-	}
 
 	public void LogEvent(string category, string action, string label, long value) {
 		loggedEvents.Add((category, action, label, value));
