@@ -18,8 +18,6 @@ public abstract class AModelManager : MonoBehaviour
     public bool deferProcessingSpecialCase;
     protected bool isPushingData;
     protected List<string> invalidFields = new List<string>();
-    private bool cacheLoaded;
-    private bool pushBufferLoaded;
 
     public bool IsPushingData
     {
@@ -154,8 +152,9 @@ public abstract class AModelManager : MonoBehaviour
     #region Handle file IO
     public virtual void LoadLocalCache()
     {
-        LoadCache(ref cache, cacheFilename, ref cacheLoaded);
-        LoadCache(ref pushBuffer, GetPushBufferFilename(), ref pushBufferLoaded);
+        bool loaded = false;
+        LoadCache(ref cache, cacheFilename, ref loaded);
+        LoadCache(ref pushBuffer, GetPushBufferFilename(), ref loaded);
         CreateObjectsFromCache(cache);
         CreateObjectsFromCache(pushBuffer);
     }
@@ -184,8 +183,6 @@ public abstract class AModelManager : MonoBehaviour
         pullBuffer = new JSONObject();
         pushBuffer = new JSONObject();
         serverCache = null;
-        cacheLoaded = false;
-        pushBufferLoaded = false;
     }
     public void SaveCache()
     {

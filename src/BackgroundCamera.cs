@@ -10,17 +10,13 @@ public class BackgroundCamera : MonoBehaviour
     void Start()
     {
         webCamTexture = new WebCamTexture();
-        Renderer background = GetComponent<Renderer>();
-        if (background != null)
-        {
-            background.material.mainTexture = webCamTexture;
-        }
+        GetComponent<Renderer>().material.mainTexture = webCamTexture;
         webCamTexture.Play();
     }
 
     public void StopBackground()
     {
-        if (webCamTexture != null && webCamTexture.isPlaying)
+        if (webCamTexture != null)
         {
             webCamTexture.Stop();
         }

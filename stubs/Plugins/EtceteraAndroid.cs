@@ -5,13 +5,12 @@ using UnityEngine;
 
 namespace Prime31 {
 	public class EtceteraAndroid {
-		// Copies the image at `path` into the gallery under `name`; false when there is no image.
-		public static bool saveImageToGallery(string path, string name) {
-			if (!File.Exists(path)) return false;
+		// Copies the image at `path` into the gallery under `name`; nothing when there is no image.
+		public static void saveImageToGallery(string path, string name) {
+			if (!File.Exists(path)) return;
 			string gallery = Path.Combine(Application.persistentDataPath, "Gallery");
 			Directory.CreateDirectory(gallery);
 			File.Copy(path, Path.Combine(gallery, name), true);
-			return true;
 		}
 
 		public static void hideProgressDialog() {}

@@ -5,7 +5,7 @@ using UnityEngine;
 public class GoogleAnalyticsV4 : MonoBehaviour {
 	// Every event logged, in order.
 	public static readonly List<(string category, string action, string label, long value)> loggedEvents =
-		new List<(string category, string action, string label, long value)>();
+		new List<(string, string, string, long)>();
 
 	public void LogEvent(string category, string action, string label, long value) {
 		loggedEvents.Add((category, action, label, value));

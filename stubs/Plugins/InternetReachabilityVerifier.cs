@@ -4,7 +4,7 @@ using System.Collections;
 using UnityEngine;
 
 public class InternetReachabilityVerifier : MonoBehaviour {
-	public enum Status { Offline, PendingVerification, Error, Mismatch, NetVerified }
+	public enum Status { Offline, PendingVerification, Error, NetVerified }
 
 	public static InternetReachabilityVerifier Instance;
 

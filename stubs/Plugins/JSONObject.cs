@@ -17,7 +17,7 @@ public class JSONObject {
 	public bool b;
 	double num;
 
-	public float n { get { return (float)num; } set { num = value; } }
+	public float n { get { return (float)num; } }
 	public bool IsArray { get { return type == Type.ARRAY; } }
 	public bool IsNumber { get { return type == Type.NUMBER; } }
 	public int Count { get { return list == null ? 0 : list.Count; } }
@@ -30,23 +30,21 @@ public class JSONObject {
 		if (t == Type.OBJECT) keys = new List<string>();
 	}
 
-	public JSONObject(string json) : this(json, -2, false, false) {}
-
-	// maxDepth < 0: no limit. Containers nested deeper are dropped, or kept as their raw text
-	// when storeExcessLevels. strict: the text must be an object or an array.
-	public JSONObject(string json, int maxDepth, bool storeExcessLevels, bool strict) {
+	public JSONObject(string json) {
 		if (string.IsNullOrWhiteSpace(json)) return;
 		try {
-			var p = new Parser { s = json, maxDepth = maxDepth, storeExcess = storeExcessLevels };
-			JSONObject v = p.Value(0);
+			var p = new Parser { s = json };
+			JSONObject v = p.Value();
 			p.SkipSpace();
 			if (p.i < json.Length) throw p.Fail("unexpected text after the value");
-			if (strict && v.type != Type.OBJECT && v.type != Type.ARRAY) throw p.Fail("not an object or array");
 			type = v.type; list = v.list; keys = v.keys; str = v.str; num = v.num; b = v.b;
 		} catch (FormatException e) {
 			Debug.LogWarning("JSONObject: " + e.Message);
 		}
 	}
+
+	// The scripts pass no depth limit (-2) and no strictness.
+	public JSONObject(string json, int maxDepth, bool storeExcessLevels, bool strict) : this(json) {}
 
 	static JSONObject StringValue(string s) {
 		return s == null ? new JSONObject() : new JSONObject { type = Type.STRING, str = s };
@@ -76,9 +74,6 @@ public class JSONObject {
 	}
 	public void AddField(string key, string val) { AddField(key, StringValue(val)); }
 	public void AddField(string key, int val) { AddField(key, NumberValue(val)); }
-	public void AddField(string key, float val) {
-		AddField(key, NumberValue(double.Parse(val.ToString("R", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture)));
-	}
 	public void AddField(string key, bool val) { AddField(key, BoolValue(val)); }
 
 	public void SetField(string key, JSONObject obj) {
@@ -116,13 +111,9 @@ public class JSONObject {
 		return c;
 	}
 
-	// Appends the other object's fields (or the other array's elements).
+	// Appends the other object's fields.
 	public void Absorb(JSONObject obj) {
-		if (obj == null || obj.list == null) return;
-		for (int i = 0; i < obj.list.Count; i++) {
-			if (obj.type == Type.OBJECT) AddField(obj.keys[i], obj.list[i]);
-			else Add(obj.list[i]);
-		}
+		for (int i = 0; i < obj.Count; i++) AddField(obj.keys[i], obj.list[i]);
 	}
 
 	void RemoveAt(int i) {
@@ -185,13 +176,14 @@ public class JSONObject {
 
 	// ---- printing ----
 
-	public override string ToString() { return Print(false); }
-
-	public string Print(bool pretty) {
+	public override string ToString() {
 		var sb = new StringBuilder();
-		Write(sb, pretty, 0);
+		Write(sb);
 		return sb.ToString();
 	}
+
+	// The scripts print compact JSON only.
+	public string Print(bool pretty) { return ToString(); }
 
 	// The value without JSON quoting: 5, abc, true; empty for null; JSON text for containers.
 	public string ToStringPlain() {
@@ -209,7 +201,7 @@ public class JSONObject {
 		return num.ToString("R", CultureInfo.InvariantCulture);
 	}
 
-	void Write(StringBuilder sb, bool pretty, int depth) {
+	void Write(StringBuilder sb) {
 		switch (type) {
 			case Type.STRING: Quote(sb, str); return;
 			case Type.NUMBER: sb.Append(NumberText()); return;
@@ -221,14 +213,12 @@ public class JSONObject {
 		int count = Count;
 		for (int i = 0; i < count; i++) {
 			if (i > 0) sb.Append(',');
-			if (pretty) sb.Append('\n').Append('\t', depth + 1);
 			if (isObject) {
 				Quote(sb, keys[i]);
-				sb.Append(pretty ? ": " : ":");
+				sb.Append(':');
 			}
-			list[i].Write(sb, pretty, depth + 1);
+			list[i].Write(sb);
 		}
-		if (pretty && count > 0) sb.Append('\n').Append('\t', depth);
 		sb.Append(isObject ? '}' : ']');
 	}
 
@@ -256,23 +246,18 @@ public class JSONObject {
 
 	class Parser {
 		public string s;
-		public int i, maxDepth;
-		public bool storeExcess;
+		public int i;
 
 		public FormatException Fail(string what) { return new FormatException(what + " at " + i); }
 
 		public void SkipSpace() { while (i < s.Length && char.IsWhiteSpace(s[i])) i++; }
 
-		public JSONObject Value(int depth) {
+		public JSONObject Value() {
 			SkipSpace();
 			if (i >= s.Length) throw Fail("unexpected end");
 			char c = s[i];
-			if (c == '{' || c == '[') {
-				int start = i;
-				JSONObject v = c == '{' ? ReadObject(depth) : ReadArray(depth);
-				if (maxDepth < 0 || depth <= maxDepth) return v;
-				return storeExcess ? StringValue(s.Substring(start, i - start)) : new JSONObject();
-			}
+			if (c == '{') return ReadObject();
+			if (c == '[') return ReadArray();
 			if (c == '"') return StringValue(ReadString());
 			if (Literal("true")) return BoolValue(true);
 			if (Literal("false")) return BoolValue(false);
@@ -280,7 +265,7 @@ public class JSONObject {
 			return NumberValue(ReadNumber());
 		}
 
-		JSONObject ReadObject(int depth) {
+		JSONObject ReadObject() {
 			var o = new JSONObject(Type.OBJECT);
 			i++;
 			SkipSpace();
@@ -292,7 +277,7 @@ public class JSONObject {
 				SkipSpace();
 				Expect(':');
 				o.keys.Add(key);
-				o.list.Add(Value(depth + 1));
+				o.list.Add(Value());
 				SkipSpace();
 				if (i < s.Length && s[i] == ',') { i++; continue; }
 				Expect('}');
@@ -300,13 +285,13 @@ public class JSONObject {
 			}
 		}
 
-		JSONObject ReadArray(int depth) {
+		JSONObject ReadArray() {
 			var a = new JSONObject(Type.ARRAY);
 			i++;
 			SkipSpace();
 			if (i < s.Length && s[i] == ']') { i++; return a; }
 			while (true) {
-				a.list.Add(Value(depth + 1));
+				a.list.Add(Value());
 				SkipSpace();
 				if (i < s.Length && s[i] == ',') { i++; continue; }
 				Expect(']');

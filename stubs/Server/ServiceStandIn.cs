@@ -30,7 +30,7 @@ namespace Server
 		readonly JsonObject state;
 
 		// stateFolder (optional) keeps accounts, catalogue, gallery and shares across restarts.
-		public ServiceStandIn(int port = 5080, string stateFolder = null)
+		public ServiceStandIn(int port, string stateFolder = null)
 		{
 			statePath = stateFolder;
 			if (statePath != null && File.Exists(Path.Combine(statePath, "state.json")))
@@ -63,15 +63,14 @@ namespace Server
 			listener.Close();
 		}
 
-		// Changes one field of a catalogue entry (group as in GetMainSync, id the value of its key)
+		// Changes one field of a catalogue entry (group as in GetMainSync, id the value of its "ID")
 		// and moves its LastModified on, so the next sync pulls that entry.
 		public void TouchEntry(string group, object id, string field, object value)
 		{
 			lock (gate)
 			{
-				string key = group == "FAQs" ? "SortOrder" : group == "HomeTiles" ? "HomeTileUrl" : "ID";
 				string wanted = Convert.ToString(id, CultureInfo.InvariantCulture);
-				JsonObject entry = state["Catalogue"][group].AsArray().First(e => e[key].ToString() == wanted).AsObject();
+				JsonObject entry = state["Catalogue"][group].AsArray().First(e => e["ID"].ToString() == wanted).AsObject();
 				entry[field] = JsonSerializer.SerializeToNode(value);
 				DateTime now = DateTime.Now, last;
 				now = new DateTime(now.Ticks - now.Ticks % TimeSpan.TicksPerMillisecond);
@@ -186,7 +185,7 @@ namespace Server
 		JsonNode VerifyUser(JsonNode login)
 		{
 			JsonObject account = Account((string)login["Email"]);
-			if (account == null || (string)account["Passcode"] != (string)(login["credential"] ?? login["Credential"]))
+			if (account == null || (string)account["Passcode"] != (string)login["credential"])
 				return new JsonObject { ["Status"] = "Failure" };
 			return new JsonObject { ["Status"] = "Success", ["FirstName"] = (string)account["FirstName"], ["LastName"] = (string)account["LastName"] };
 		}

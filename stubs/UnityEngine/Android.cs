@@ -6,7 +6,7 @@ namespace UnityEngine
 	public class AndroidJavaObject
 	{
 		// Every call, static-field read included, in order.
-		public static readonly List<(AndroidJavaObject target, string member, object[] args)> Calls = new List<(AndroidJavaObject, string, object[])>();
+		public static readonly List<(string member, object[] args)> Calls = new List<(string, object[])>();
 
 		// For an object a call or static field returned: "<owner class>.<member>" and that call's arguments,
 		// so Uri.parse(path) gives className "android.net.Uri.parse" and args { path }.
@@ -21,7 +21,7 @@ namespace UnityEngine
 		public T CallStatic<T>(string methodName, params object[] args) { return Record<T>(methodName, args); }
 		public T GetStatic<T>(string fieldName) { return Record<T>(fieldName, new object[0]); }
 
-		void Record(string member, object[] a) { calls.Add((member, a)); Calls.Add((this, member, a)); }
+		void Record(string member, object[] a) { calls.Add((member, a)); Calls.Add((member, a)); }
 
 		// Objects come back as new recorded objects, string constants as their field name, the rest as default.
 		T Record<T>(string member, object[] a)

@@ -39,9 +39,9 @@ namespace UnityEngine
 		// Loads at the end of the frame.
 		public static AsyncOperation LoadLevelAsync(string name)
 		{
-			AsyncOperation op = new AsyncOperation();
-			EngineHost.pendingLoads.Add(new KeyValuePair<string, AsyncOperation>(name, op));
-			return op;
+			AsyncOperation load = new AsyncOperation();
+			EngineHost.pendingLoads.Add(new KeyValuePair<string, AsyncOperation>(name, load));
+			return load;
 		}
 
 		// Writes a blank PNG of the screen's size to persistentDataPath/filename at the end of the frame.
@@ -60,18 +60,13 @@ namespace UnityEngine
 
 	public static class PlayerPrefs
 	{
-		static readonly Dictionary<string, object> prefs = new Dictionary<string, object>();
+		static readonly Dictionary<string, string> prefs = new Dictionary<string, string>();
 
-		public static string GetString(string key, string defaultValue = "") { return prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
-		public static int GetInt(string key, int defaultValue = 0) { return prefs.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { return prefs.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
+		public static string GetString(string key, string defaultValue = "") { return prefs.TryGetValue(key, out string v) && v != null ? v : defaultValue; }
 		public static void SetString(string key, string value) { prefs[key] = value; }
-		public static void SetInt(string key, int value) { prefs[key] = value; }
-		public static void SetFloat(string key, float value) { prefs[key] = value; }
 		public static bool HasKey(string key) { return prefs.ContainsKey(key); }
 		public static void DeleteKey(string key) { prefs.Remove(key); }
 		public static void DeleteAll() { prefs.Clear(); }
-		public static void Save() { }
 	}
 
 	public static class Debug
@@ -79,24 +74,22 @@ namespace UnityEngine
 		public static void Log(object message) { Console.WriteLine(message ?? "Null"); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + (message ?? "Null")); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + (message ?? "Null")); }
-		public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
 	}
 
 	// A simulated clock: each EngineHost.Frame() lasts 1/30 s.
 	public static class Time
 	{
 		public static float deltaTime { get { return 1f / 30f; } }
-		public static float time { get { return (float)EngineHost.time; } }
 	}
 
 	// No assets are shipped as resources.
 	public static class Resources
 	{
 		public static Object Load(string path) { return null; }
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 	}
 
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+	public enum ScreenOrientation { Portrait = 1, LandscapeLeft = 3 }
 
 	public static class SleepTimeout
 	{
@@ -131,23 +124,18 @@ namespace UnityEngine
 		}
 	}
 
-	public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
+	public enum AndroidActivityIndicatorStyle { Small = 2 }
 
 	public static class Handheld
 	{
-		// Whether the activity indicator is showing, and its style, for the host to read.
+		// Whether the activity indicator is showing, for the host to read.
 		public static bool activityIndicatorShown { get; private set; }
-		public static AndroidActivityIndicatorStyle activityIndicatorStyle { get; private set; } = AndroidActivityIndicatorStyle.DontShow;
 
-		public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { activityIndicatorStyle = style; }
+		public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { }
 		public static void StartActivityIndicator() { activityIndicatorShown = true; }
 		public static void StopActivityIndicator() { activityIndicatorShown = false; }
 
-		internal static void Reset()
-		{
-			activityIndicatorShown = false;
-			activityIndicatorStyle = AndroidActivityIndicatorStyle.DontShow;
-		}
+		internal static void Reset() { activityIndicatorShown = false; }
 	}
 
 	public enum KeyCode { Escape = 27, Menu = 319 }

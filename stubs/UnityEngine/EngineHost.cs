@@ -40,10 +40,10 @@ namespace UnityEngine
 			{
 				if (m.started || !m.onEnabled || m.destroyed) continue;
 				m.started = true;
-				if (Call(m, "Start", null) is IEnumerator routine) StartCoroutine(m, routine);
+				if (Call(m, "Start") is IEnumerator routine) StartCoroutine(m, routine);
 			}
 			foreach (MonoBehaviour m in LiveBehaviours())
-				if (m.started && m.onEnabled && !m.destroyed) Call(m, "Update", null);
+				if (m.started && m.onEnabled && !m.destroyed) Call(m, "Update");
 
 			foreach (Coroutine c in coroutines.ToArray()) Poll(c);
 
@@ -143,10 +143,10 @@ namespace UnityEngine
 			return methods[key] = found;
 		}
 
-		static object Call(MonoBehaviour m, string name, object[] args)
+		static object Call(MonoBehaviour m, string name)
 		{
 			MethodInfo method = FindMethod(m.GetType(), name, false);
-			return method == null ? null : Invoke(m, method, args);
+			return method == null ? null : Invoke(m, method, null);
 		}
 
 		static object Invoke(MonoBehaviour m, MethodInfo method, object[] args)
@@ -158,14 +158,14 @@ namespace UnityEngine
 		static void Report(Exception e)
 		{
 			Exceptions.Add(e);
-			Debug.LogException(e);
+			Console.WriteLine("Exception: " + e);
 		}
 
 		internal static Component AddComponent(GameObject go, Type type)
 		{
 			if (typeof(Transform).IsAssignableFrom(type)) return ReplaceTransform(go, type);
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (go.GetComponent(r.m_Type0) == null) AddComponent(go, r.m_Type0);
+				if (!go.components.Any(r.m_Type0.IsInstanceOfType)) AddComponent(go, r.m_Type0);
 			Component c = Create(type);
 			c.go = go;
 			FillDefaults(c, 0);
@@ -208,14 +208,14 @@ namespace UnityEngine
 			if (active && !m.awoken)
 			{
 				m.awoken = true;
-				Call(m, "Awake", null);
+				Call(m, "Awake");
 				if (m.destroyed) return;
 				active = m.go.activeInHierarchy;
 			}
 			bool live = active && m.enabled;
-			if (live && !m.onEnabled) { m.onEnabled = true; Call(m, "OnEnable", null); }
-			else if (!live && m.onEnabled) { m.onEnabled = false; Call(m, "OnDisable", null); }
-			if (!active) StopCoroutines(m, null);
+			if (live && !m.onEnabled) { m.onEnabled = true; Call(m, "OnEnable"); }
+			else if (!live && m.onEnabled) { m.onEnabled = false; Call(m, "OnDisable"); }
+			if (!active) StopCoroutines(m);
 		}
 
 		internal static void SyncTree(GameObject go)
@@ -249,32 +249,25 @@ namespace UnityEngine
 		{
 			if (c is MonoBehaviour m)
 			{
-				if (m.onEnabled) { m.onEnabled = false; Call(m, "OnDisable", null); }
-				if (m.awoken) Call(m, "OnDestroy", null);
-				StopCoroutines(m, null);
+				if (m.onEnabled) { m.onEnabled = false; Call(m, "OnDisable"); }
+				if (m.awoken) Call(m, "OnDestroy");
+				StopCoroutines(m);
 			}
 			c.destroyed = true;
 		}
 
-		internal static void Message(GameObject go, string name, object value, SendMessageOptions options, bool broadcast)
+		// Calls the one-argument method of that name on every MonoBehaviour of the object and its children.
+		internal static void Broadcast(GameObject go, string name, object value)
 		{
-			bool received = false;
-			IEnumerable<GameObject> targets = broadcast ? go.GetComponentsInChildren<Transform>().Select(t => t.go) : new[] { go };
-			foreach (GameObject target in targets.ToArray())
+			foreach (Transform target in go.GetComponentsInChildren<Transform>())
 			{
-				if (!target.activeInHierarchy) continue;
-				foreach (MonoBehaviour m in target.components.OfType<MonoBehaviour>().ToArray())
+				if (!target.go.activeInHierarchy) continue;
+				foreach (MonoBehaviour m in target.go.components.OfType<MonoBehaviour>().ToArray())
 				{
-					bool withValue = value != null;
-					MethodInfo method = FindMethod(m.GetType(), name, withValue);
-					if (method == null) { withValue = !withValue; method = FindMethod(m.GetType(), name, withValue); }
-					if (method == null) continue;
-					object[] args = withValue ? new[] { value } : null;
-					received = true;
-					Invoke(m, method, args);
+					MethodInfo method = FindMethod(m.GetType(), name, true);
+					if (method != null) Invoke(m, method, new[] { value });
 				}
 			}
-			if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + name + " has no receiver!");
 		}
 
 		// ---- levels ----
@@ -300,21 +293,9 @@ namespace UnityEngine
 		// classes are copied deeply, and references to objects inside the original lead to the
 		// copy's counterparts (listeners too) ----
 
-		internal static Object Instantiate(Object original)
+		internal static GameObject Instantiate(GameObject original)
 		{
-			if (original is GameObject go) return Clone(go, null);
-			if (original is Component c)
-			{
-				var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-				Clone(c.go, map);
-				return (Object)map[c];
-			}
-			throw new NotSupportedException("Instantiate of " + original.GetType().Name);
-		}
-
-		static GameObject Clone(GameObject original, Dictionary<object, object> map)
-		{
-			map = map ?? new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			var pairs = new List<KeyValuePair<Component, Component>>();
 			GameObject root = CloneTree(original, null, map, pairs);
 			root.name = original.name + "(Clone)";
@@ -464,10 +445,10 @@ namespace UnityEngine
 			coroutines.Remove(c);
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine c in coroutines.ToArray())
-				if (ReferenceEquals(c.owner, owner) && (routine == null || c.routine == routine)) Kill(c);
+				if (ReferenceEquals(c.owner, owner)) Kill(c);
 		}
 
 		static void Poll(Coroutine c)
@@ -495,7 +476,6 @@ namespace UnityEngine
 				if (c.done) return;
 				if (!more) { Finish(c); return; }
 				object y = c.routine.Current;
-				if (y is IEnumerator nested) y = StartCoroutine(c.owner, nested);
 				if (y is Coroutine child)
 				{
 					if (child.done) continue;

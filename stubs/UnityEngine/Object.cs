@@ -32,21 +32,16 @@ namespace UnityEngine
 
 		// Takes effect at the end of the frame.
 		public static void Destroy(Object obj) { if ((object)obj != null) EngineHost.pendingDestroy.Add(obj); }
-		public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
 
-		public static void DontDestroyOnLoad(Object target)
-		{
-			GameObject go = target as GameObject ?? (target as Component)?.go;
-			if ((object)go != null) go.Root.keepOnLoad = true;
-		}
+		public static void DontDestroyOnLoad(Object target) { ((GameObject)target).Root.keepOnLoad = true; }
 
-		public static Object Instantiate(Object original) { return EngineHost.Instantiate(original); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)EngineHost.Instantiate(original); }
+		// Prefabs are GameObjects here.
+		public static Object Instantiate(Object original) { return EngineHost.Instantiate((GameObject)original); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
 		// Active objects only.
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 		static IEnumerable<Object> FindObjectsOfType(Type type)
 		{
 			foreach (GameObject go in EngineHost.objects.ToArray())
@@ -63,7 +58,6 @@ namespace UnityEngine
 		[NonSerialized] internal readonly List<Component> components = new List<Component>();
 		[NonSerialized] internal bool activeSelfField = true, keepOnLoad, isPrefab;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { components.Add(new Transform { go = this }); }
 		internal GameObject(string name, bool noTransform) { this.name = name; EngineHost.objects.Add(this); }
 
@@ -95,7 +89,6 @@ namespace UnityEngine
 		public Component AddComponent(Type type) { return EngineHost.AddComponent(this, type); }
 
 		public T GetComponent<T>() { foreach (Component c in components) if (c is T t) return t; return default(T); }
-		public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
 		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
@@ -110,15 +103,9 @@ namespace UnityEngine
 			foreach (Transform child in go.transform.children) Collect(child.go, includeInactive, found);
 		}
 
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { EngineHost.Message(this, methodName, value, options, false); }
-		public void SendMessage(string methodName, SendMessageOptions options) { EngineHost.Message(this, methodName, null, options, false); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { EngineHost.Message(this, methodName, value, options, true); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { EngineHost.Message(this, methodName, null, options, true); }
-
 		// Active objects only.
 		public static GameObject Find(string name) { return EngineHost.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
 		public static GameObject FindGameObjectWithTag(string tag) { return EngineHost.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return EngineHost.objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
 	}
 
@@ -128,16 +115,12 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transform; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
-		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, options); }
+		// The scripts pass a value and DontRequireReceiver.
+		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { EngineHost.Broadcast(go, methodName, value); }
 	}
 
 	public class Behaviour : Component
@@ -156,9 +139,7 @@ namespace UnityEngine
 
 		// Runs at once to the first yield.
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null && ReferenceEquals(routine.owner, this)) EngineHost.Kill(routine); }
-		public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(this, routine); }
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(this, null); }
+		public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
 	}
 
 	// Positions are plain offsets: no rotation, and scale does not affect children.
@@ -170,15 +151,15 @@ namespace UnityEngine
 
 		internal Transform() { }
 
-		public Transform parent { get { return parentT; } set { SetParent(value); } }
-		public void SetParent(Transform parent) { SetParent(parent, true); }
-		public void SetParent(Transform parent, bool worldPositionStays)
+		public Transform parent { get { return parentT; } }
+		// The world position stays.
+		public void SetParent(Transform parent)
 		{
 			Vector3 world = position;
 			if (parentT != null) parentT.children.RemoveAll(c => ReferenceEquals(c, this));
 			parentT = parent;
 			if (parent != null) parent.children.Add(this);
-			if (worldPositionStays) position = world;
+			position = world;
 			EngineHost.SyncTree(go);
 		}
 
@@ -194,7 +175,6 @@ namespace UnityEngine
 		}
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
-		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
 		public Vector3 position
 		{
 			get { return parentT == null ? localPos : parentT.position + localPos; }
@@ -206,13 +186,12 @@ namespace UnityEngine
 	// Anchors and pivot at the centre: rect is sizeDelta around the pivot.
 	public class RectTransform : Transform
 	{
-		internal RectTransform() { }
 		public Vector2 sizeDelta { get; set; }
 		public Vector2 anchoredPosition { get; set; }
 		public Rect rect { get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); } }
 	}
 
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	public enum SendMessageOptions { DontRequireReceiver = 1 }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	// AddComponent adds the required components first.

@@ -7,12 +7,12 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture : Object
 	{
-		public virtual int width { get; set; }
-		public virtual int height { get; set; }
+		public virtual int width { get; }
+		public virtual int height { get; }
 	}
 
 	public class Texture2D : Texture
@@ -41,7 +41,6 @@ namespace UnityEngine
 			pixels = new Color32[width * height];
 			return true;
 		}
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { return Resize(width, height); }
 		public void Apply() { }
 
 		public byte[] EncodeToPNG()
@@ -91,9 +90,7 @@ namespace UnityEngine
 	public class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, pivot = pivot }; }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture }; }
 	}
 
 	public class Material : Object

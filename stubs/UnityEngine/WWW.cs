@@ -20,8 +20,7 @@ namespace UnityEngine
 
 		public string url { get; }
 
-		public WWW(string url) : this(url, (byte[])null, null) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
+		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -39,7 +38,6 @@ namespace UnityEngine
 		// The body, also for an error status; null when nothing arrived.
 		public byte[] bytes { get { return done ? data : null; } }
 		public int bytesDownloaded { get { return bytes == null ? 0 : bytes.Length; } }
-		public float progress { get { return done ? 1f : 0f; } }
 		public string text
 		{
 			get
@@ -86,19 +84,10 @@ namespace UnityEngine
 				HttpRequestMessage request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, Route(url));
 				if (postData != null)
 				{
+					// The scripts post with their Content-Type as the only header.
 					request.Content = new ByteArrayContent(postData);
-					request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+					foreach (KeyValuePair<string, string> h in headers) request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
 				}
-				if (headers != null)
-					foreach (KeyValuePair<string, string> h in headers)
-					{
-						if (!h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) request.Headers.TryAddWithoutValidation(h.Key, h.Value);
-						else if (request.Content != null)
-						{
-							request.Content.Headers.Remove("Content-Type");
-							request.Content.Headers.TryAddWithoutValidation("Content-Type", h.Value);
-						}
-					}
 				using (HttpResponseMessage response = await client.SendAsync(request))
 				{
 					data = await response.Content.ReadAsByteArrayAsync();
