@@ -74,6 +74,18 @@ public static class Harness
 		return Start();
 	}
 
+	// A scene object as a level load makes it: inactive until its fields are set.
+	public static GameObject SceneObject(string name, Transform parent = null, string tag = null)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		if (parent != null)
+			go.transform.SetParent(parent);
+		if (tag != null)
+			go.tag = tag;
+		return go;
+	}
+
 	public static int FreePort()
 	{
 		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);

@@ -9,16 +9,6 @@ using Xunit;
 
 public class PhotoTests
 {
-	// Creates an inactive GameObject as a scene holds it before loading.
-	static GameObject Make(string name, Transform parent = null)
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		if (parent != null)
-			go.transform.SetParent(parent);
-		return go;
-	}
-
 	static Holder TheHolder()
 	{
 		return GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>();
@@ -29,8 +19,8 @@ public class PhotoTests
 	static void Snap()
 	{
 		CustomizeTests.Dress(CustomizeTests.Load(), "LTX", 1, "White", 1, "Blue", "Waves", "LTX Lotion");
-		GameObject ui = Make("UI");
-		ScreenshotCaptureControllerCu capture = Make("Capture").AddComponent<ScreenshotCaptureControllerCu>();
+		GameObject ui = Harness.SceneObject("UI");
+		ScreenshotCaptureControllerCu capture = Harness.SceneObject("Capture").AddComponent<ScreenshotCaptureControllerCu>();
 		EngineHost.SetField(capture, "screenshotName", "Screenshot.png");
 		EngineHost.SetField(capture, "uiComponents", new[] { ui });
 		ui.SetActive(true);
@@ -44,10 +34,10 @@ public class PhotoTests
 	// The "PhotoReview" level as it loads: the background image and the review controller.
 	static PhotoReview ReviewScene()
 	{
-		GameObject background = Make("Background");
+		GameObject background = Harness.SceneObject("Background");
 		background.AddComponent<GUITexture>();
 		background.AddComponent<BackgroundImageSizeScript>();
-		PhotoReview review = Make("Review").AddComponent<PhotoReview>();
+		PhotoReview review = Harness.SceneObject("Review").AddComponent<PhotoReview>();
 		EngineHost.SetField(review, "backgroundImageGO", background);
 		EngineHost.SetField(review, "uiComponents", new GameObject[0]);
 		background.SetActive(true);
@@ -162,20 +152,20 @@ public class PhotoTests
 			EngineHost.SetField(cell, "inactiveColor", Color.gray);
 			EngineHost.MakePrefab(prefab);
 
-			GameObject root = Make("PhotoScene");
+			GameObject root = Harness.SceneObject("PhotoScene");
 			root.tag = "SceneController";
 			scene = root.AddComponent<PhotoSceneController>();
 			gallery = root.AddComponent<GalleryController>();
 			animator = root.AddComponent<Animator>();
-			content = Make("Content", root.transform);
-			largeImage = Make("LargeImage", root.transform).AddComponent<Image>();
-			selectText = Make("SelectText", root.transform).AddComponent<Text>();
-			scrollbar = Make("Scrollbar", root.transform).AddComponent<Scrollbar>();
+			content = Harness.SceneObject("Content", root.transform);
+			largeImage = Harness.SceneObject("LargeImage", root.transform).AddComponent<Image>();
+			selectText = Harness.SceneObject("SelectText", root.transform).AddComponent<Text>();
+			scrollbar = Harness.SceneObject("Scrollbar", root.transform).AddComponent<Scrollbar>();
 			scrollbar.value = 1f;
-			Button Button(string name) { return Make(name, root.transform).AddComponent<Button>(); }
+			Button Button(string name) { return Harness.SceneObject(name, root.transform).AddComponent<Button>(); }
 			(back, select, fav, share, delete) = (Button("Back"), Button("Select"), Button("Fav"), Button("Share"), Button("Delete"));
 			(confirmDelete, all, favs, all2, favs2) = (Button("ConfirmDelete"), Button("All"), Button("Favs"), Button("All2"), Button("Favs2"));
-			Make("DeleteButtonX", root.transform).AddComponent<Image>();
+			Harness.SceneObject("DeleteButtonX", root.transform).AddComponent<Image>();
 			foreach (var field in new (string, object)[] { ("animator", animator), ("largeImage", largeImage), ("galleryController", gallery),
 				("selectButtonText", selectText), ("backButton", back), ("favButton", fav.gameObject), ("shareButton", share.gameObject),
 				("deleteButton", delete.gameObject), ("popupButton", confirmDelete), ("popupButton2", confirmDelete) })

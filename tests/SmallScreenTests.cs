@@ -5,16 +5,6 @@ using Xunit;
 
 public class SmallScreenTests
 {
-	// A scene object as a level load makes it: inactive until its fields are set.
-	static GameObject Obj(string name, string tag = null)
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		if (tag != null)
-			go.tag = tag;
-		return go;
-	}
-
 	static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
 	{
 		T c = go.AddComponent<T>();
@@ -49,11 +39,11 @@ public class SmallScreenTests
 	{
 		Harness.Reset();
 		Application.LoadLevel("Home");
-		GameObject dataObj = Obj("GuidelinesData");
+		GameObject dataObj = Harness.SceneObject("GuidelinesData");
 		GuidelinesData data = Add<GuidelinesData>(dataObj, ("minOrder", "12 units"), ("FMX", "FMX ok"), ("ADX", "ADX ok"),
 			("LTX", "LTX ok"), ("leadTime", "6 weeks"), ("setupFee", "$250"));
 		Text[] texts = Enumerable.Range(0, 6).Select(i => Widget<Text>("Text" + i)).ToArray();
-		GameObject panel = Obj("Guidelines");
+		GameObject panel = Harness.SceneObject("Guidelines");
 		Animator animator = panel.AddComponent<Animator>();
 		GuideLinesController guide = Add<GuideLinesController>(panel, ("animator", animator), ("testData", data),
 			("minOrderText", texts[0]), ("FMXText", texts[1]), ("ADXText", texts[2]), ("LTXText", texts[3]),
@@ -76,13 +66,13 @@ public class SmallScreenTests
 		GameObject dot = new GameObject("PagerDot");
 		dot.AddComponent<Image>();
 		EngineHost.MakePrefab(dot);
-		GameObject container = Obj("Pagers");
-		GameObject pagerObj = Obj("Pager");
+		GameObject container = Harness.SceneObject("Pagers");
+		GameObject pagerObj = Harness.SceneObject("Pager");
 		Animator pagerAnimator = pagerObj.AddComponent<Animator>();
 		PagerController pager = Add<PagerController>(pagerObj, ("animator", pagerAnimator), ("activeColor", active),
 			("inactiveColor", inactive), ("pagerPrefab", dot), ("pagerContainer", container));
 		Sprite[] sprites = Enumerable.Range(0, 4).Select(i => Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero)).ToArray();
-		GameObject exampleUI = Obj("ExampleUI");
+		GameObject exampleUI = Harness.SceneObject("ExampleUI");
 		Animator animator = exampleUI.AddComponent<Animator>();
 		Image example = Widget<Image>("Example"), leftImage = Widget<Image>("Left"), rightImage = Widget<Image>("Right");
 		Button left = Widget<Button>("LeftArrow"), right = Widget<Button>("RightArrow");
@@ -132,7 +122,7 @@ public class SmallScreenTests
 		foreach (string level in new[] { "Home", "Login" })
 		{
 			Application.LoadLevel(level);
-			GameObject toast = Obj("Toast", "Toast"), controls = Obj("AndroidNativeControls");
+			GameObject toast = Harness.SceneObject("Toast", null, "Toast"), controls = Harness.SceneObject("AndroidNativeControls");
 			Animator toastAnimator = toast.AddComponent<Animator>();
 			AndroidNativeControls native = controls.AddComponent<AndroidNativeControls>();
 			Open(toast, controls);
@@ -154,7 +144,7 @@ public class SmallScreenTests
 		foreach (string level in new[] { "Show", "Customize", "ImageGallery" })
 		{
 			Application.LoadLevel(level);
-			GameObject cam = Obj("BackgroundCamera", "BackgroundCam"), controls = Obj("AndroidNativeControls");
+			GameObject cam = Harness.SceneObject("BackgroundCamera", null, "BackgroundCam"), controls = Harness.SceneObject("AndroidNativeControls");
 			Renderer background = cam.AddComponent<Renderer>();
 			cam.AddComponent<BackgroundCamera>();
 			controls.AddComponent<AndroidNativeControls>();
@@ -174,7 +164,7 @@ public class SmallScreenTests
 	{
 		Harness.Reset();
 		Application.LoadLevel("Learn");
-		GameObject menu = Obj("NavigationMenu"), nav = Obj("Navigation");
+		GameObject menu = Harness.SceneObject("NavigationMenu"), nav = Harness.SceneObject("Navigation");
 		Button openButton = Widget<Button>("OpenMenu");
 		NavigationMenuController navigation = nav.AddComponent<NavigationMenuController>();
 		navigation.navigationMenu = menu;
@@ -191,26 +181,26 @@ public class SmallScreenTests
 		Assert.Equal("Home", Application.loadedLevelName);
 		Assert.False(PlayerPrefs.HasKey(Holder.LastLevel));
 
-		SceneController levels = Add<SceneController>(Obj("SceneController"));
+		SceneController levels = Add<SceneController>(Harness.SceneObject("SceneController"));
 		Open(levels.gameObject);
 		levels.LoadLevel("ImageGallery");
 		EngineHost.Frame();
 		Assert.Equal("ImageGallery", Application.loadedLevelName);
 		Assert.False(Handheld.activityIndicatorShown);
-		levels = Add<SceneController>(Obj("SceneController"));
+		levels = Add<SceneController>(Harness.SceneObject("SceneController"));
 		Open(levels.gameObject);
 		levels.LoadLevel("Customize");
 		Assert.True(Handheld.activityIndicatorShown);
 		EngineHost.Frame();
 		Assert.Equal("Customize", Application.loadedLevelName);
-		levels = Add<SceneController>(Obj("SceneController"));
+		levels = Add<SceneController>(Harness.SceneObject("SceneController"));
 		Open(levels.gameObject);
 		Assert.False(Handheld.activityIndicatorShown);
 		levels.ShowButton_Click();
 		Assert.Equal("Show", Application.loadedLevelName);
 
 		Application.LoadLevel("ShareAR");
-		ShareAR share = Add<ShareAR>(Obj("ShareAR"));
+		ShareAR share = Add<ShareAR>(Harness.SceneObject("ShareAR"));
 		Screen.orientation = ScreenOrientation.LandscapeLeft;
 		Open(share.gameObject);
 		Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
@@ -224,11 +214,11 @@ public class SmallScreenTests
 	{
 		Harness.Reset();
 		Application.LoadLevel("Login");
-		GameObject canvas = Obj("Canvas");
+		GameObject canvas = Harness.SceneObject("Canvas");
 		canvas.AddComponent<RectTransform>().sizeDelta = new Vector2(1080, 1920);
 		ScrollRect scroll = Widget<ScrollRect>("Scroll"), scroll2 = Widget<ScrollRect>("Scroll2");
 		scroll.verticalNormalizedPosition = scroll2.verticalNormalizedPosition = 0.5f;
-		GameObject lower = Obj("EmailField"), upper = Obj("NameField");
+		GameObject lower = Harness.SceneObject("EmailField"), upper = Harness.SceneObject("NameField");
 		lower.AddComponent<RectTransform>().anchoredPosition = new Vector2(0, -600);
 		InputField lowerField = lower.AddComponent<InputField>(), upperField = upper.AddComponent<InputField>();
 		InputFieldPosition position = lower.AddComponent<InputFieldPosition>();
@@ -265,11 +255,11 @@ public class SmallScreenTests
 		Harness.Reset();
 		Application.LoadLevel("Customize");
 		Material brand = new Material(), fascia = new Material(), symbol = new Material(), cabinet = new Material(), soap = new Material();
-		GameObject model = Obj("LTX");
+		GameObject model = Harness.SceneObject("LTX");
 		ModelTextureControllerCu textures = Add<ModelTextureControllerCu>(model, ("brand", brand), ("fascia", fascia),
 			("symbol", symbol), ("cabinet", cabinet), ("soap", soap));
 		ColorCombination combo = new ColorCombination { cabinetTexture = new Texture2D(2, 2), fasciaTexture = new Texture2D(2, 2) };
-		GameObject camera = Obj("Camera");
+		GameObject camera = Harness.SceneObject("Camera");
 		CameraController cameraController = Add<CameraController>(camera, ("modelControllers", new[] { textures }), ("colorCombinations", new[] { combo }));
 		Open(model, camera);
 
@@ -304,7 +294,7 @@ public class SmallScreenTests
 		holder.fmxCheck = true;
 		Application.LoadLevel("Home");
 
-		GameObject second = Obj("HolderObject", "Holder");
+		GameObject second = Harness.SceneObject("HolderObject", null, "Holder");
 		second.AddComponent<Holder>();
 		Open(second);
 		Assert.False(second);
