@@ -85,16 +85,15 @@ public class SyncTests
 		Harness.Server.Stop();
 		Harness.Server = null;
 
-		Restart();
-		SplashScene.Load();
-		// a phone with no network: the plug-in reports Offline before any check
-		InternetReachabilityVerifier.Instance.status = InternetReachabilityVerifier.Status.Offline;
-		Assert.Equal("Home", SplashScene.Run(3000));
+		Restart(); // nothing listens: the phone has no network
+		Assert.Equal("Home", Harness.Start());
 
 		Assert.Empty(EngineHost.Exceptions);
 		Assert.True(Cache.cacheLoaded);
 		Assert.Equal(new[] { 1, 2, 3, 4, 5 }, Ids(Assets.GetBrandList(), b => b.brandID));
 		Assert.Equal(new[] { 1, 2, 8, 9, 10, 11 }, Ids(Assets.GetPDFList(), p => p.pdfID));
+		Assert.NotNull(new JSONObject(File.ReadAllText(UserPath + "Brands.cache")).GetField("5"));
+		Assert.NotNull(new JSONObject(File.ReadAllText(UserPath + "PDFs.cache")).GetField("9"));
 	}
 
 	[Fact]
