@@ -128,6 +128,9 @@ public class GalleryController : MonoBehaviour {
 	}
 
     public void DisplayAll() {
+        // All photos already show: backupGalleryElements holds nothing current.
+        if (!favoritesVisible)
+            return;
         RemoveScrollListener();
         // Unity's == treats destroyed objects as null, so cells destroyed by DeleteSelected are
         // dropped here.
@@ -145,6 +148,9 @@ public class GalleryController : MonoBehaviour {
     }
 
     public void DisplayFavorites() {
+        // Favourites already show: galleryElements is not the full list to back up.
+        if (favoritesVisible)
+            return;
         RemoveScrollListener();
         // The backup takes the full list and galleryElements becomes a new list, so the two stop
         // sharing entries. Hidden cells are subtracted from activeElementCount.

@@ -232,6 +232,7 @@ public class PhotoTests
 		GalleryScene view = new GalleryScene(Holder.ImageGallery);
 		Assert.Equal(3, view.Cells.Length);
 		Assert.All(view.Cells, cell => Assert.NotNull(cell.image.sprite));
+		view.all.onClick.Invoke(); // the view that already shows: the gallery stays as it is
 		view.select.onClick.Invoke();
 		Assert.Equal("Cancel", view.selectText.text);
 		Assert.True(view.fav.gameObject.activeSelf && view.share.gameObject.activeSelf && view.delete.gameObject.activeSelf);
@@ -255,7 +256,8 @@ public class PhotoTests
 		Assert.Empty(Directory.GetFiles(Path.Combine(Harness.DataPath, Harness.RepEmail), b + "*"));
 		view.select.onClick.Invoke();
 		Assert.Equal("Select", view.selectText.text);
-		// The Fav view shows the favourites only; the toggles colour the active button.
+		// The Fav view shows the favourites only, tapped twice too; the toggles colour the active button.
+		view.favs.onClick.Invoke();
 		view.favs.onClick.Invoke();
 		view.favs2.onClick.Invoke();
 		Assert.Equal(new[] { a }, view.Cells.Where(cell => cell.gameObject.activeSelf).Select(cell => cell.photoModel.uniquePhotoID));
