@@ -79,6 +79,7 @@ public class PatternListManagerCu : MonoBehaviour
     {
         Holder holder = GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>();
         holder.sharePhotoData.pattern = string.Empty;
+        currentPattern = "None";
         switch (currrentDispenser)
         {
             case "LTX":

@@ -56,12 +56,19 @@ public class SystemButtonCu : MonoBehaviour
         if (name == "FMX-20")
         {
             holder.fmxCheck = true;
+            holder.sharePhotoData.pattern = string.Empty;
             patternMenu.SetActive(false);
         }
         else
         {
             holder.fmxCheck = false;
             patternMenu.SetActive(true);
+            // Back from the FMX-20, the pattern still on the model is kept again.
+            PatternListManagerCu patternList = menuController.GetComponent<PatternListManagerCu>();
+            if (patternList.currentPattern != "None")
+            {
+                holder.sharePhotoData.pattern = patternList.currentPattern;
+            }
         }
 
         customizeScene.GetComponent<CustomizeScene>().toggleOne.isOn = false;

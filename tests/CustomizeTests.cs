@@ -308,6 +308,9 @@ public class CustomizeTests
 		Dress(s, "LTX", 1, "White", 1, "Blue", "Waves", "LTX Lotion");
 		SharePhotoData d = s.holder.sharePhotoData;
 		Assert.Equal(new[] { "LTX", "White", "Blue", "Waves", "LTX Lotion" }, new[] { d.dispenserName, d.cabColor, d.fasciaColor, d.pattern, d.formula });
+		s.systems["FMX-20"].SystemToggle_Click("FMX-20");
+		s.systems["LTX"].SystemToggle_Click("LTX"); // the LTX still shows its pattern
+		Assert.Equal("Waves", d.pattern);
 
 		// No capture: the example screen, the default textures and the default choices.
 		s = Load();
@@ -345,6 +348,8 @@ public class CustomizeTests
 		PlayerPrefs.SetString(Holder.ShareCaptureCheck, Holder.Success);
 		s = Load();
 		Assert.Equal(new[] { "ADX_Cabinet_White", "ADX_Fascia_Chrome_White", "Blank", "ADX Foam" }, s.Look("ADX"));
+		s.colors.ChangeFacia("Red"); // a new fascia colour brings no pattern with it
+		Assert.Equal("Blank", s.Tex("ADXPattern"));
 
 		// FMX-20: no pattern tab, the FMX fascia checkmarks, on to soaps once the fascia is set.
 		s.systems["FMX-20"].SystemToggle_Click("FMX-20");

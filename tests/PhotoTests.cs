@@ -14,11 +14,14 @@ public class PhotoTests
 		return GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>();
 	}
 
-	// The customize screen dressed as a user would, then its snap button: captures and runs until
-	// "PhotoReview" is loaded.
-	static void Snap()
+	// The customize screen dressed as a user would, then another system if one is given, then its
+	// snap button: captures and runs until "PhotoReview" is loaded.
+	static void Snap(string system = null)
 	{
-		CustomizeTests.Dress(CustomizeTests.Load(), "LTX", 1, "White", 1, "Blue", "Waves", "LTX Lotion");
+		CustomizeTests.Scene s = CustomizeTests.Load();
+		CustomizeTests.Dress(s, "LTX", 1, "White", 1, "Blue", "Waves", "LTX Lotion");
+		if (system != null)
+			s.systems[system].SystemToggle_Click(system);
 		GameObject ui = Harness.SceneObject("UI");
 		ScreenshotCaptureControllerCu capture = Harness.SceneObject("Capture").AddComponent<ScreenshotCaptureControllerCu>();
 		EngineHost.SetField(capture, "screenshotName", "Screenshot.png");
@@ -74,6 +77,10 @@ public class PhotoTests
 		Assert.True(File.Exists(Path.Combine(Harness.DataPath, Harness.RepEmail, photo.filename)));
 		Assert.Equal(Screen.width / 2, AssetManager.Instance.GetPhoto(photo.uniquePhotoID).width);
 		Assert.Equal(Screen.width / 4, AssetManager.Instance.GetPhotoThumbnail(photo.uniquePhotoID).width);
+
+		Snap("FMX-20"); // the FMX-20 has no pattern: the LTX's is not carried over
+		ReviewScene().SaveButton_Click();
+		Assert.Equal("", AssetManager.Instance.GetPhotoList().Single(p => p.dispenserName == "FMX-20").pattern);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
