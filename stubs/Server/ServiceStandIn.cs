@@ -60,7 +60,7 @@ namespace Server
 
 		public void Stop()
 		{
-			listener.Close();
+			lock (gate) listener.Close(); // lets an answer under way finish first
 		}
 
 		// Changes one field of a catalogue entry (group as in GetMainSync, id the value of its "ID")
@@ -88,7 +88,9 @@ namespace Server
 				HttpListenerContext context;
 				try { context = listener.GetContext(); }
 				catch (Exception) { return; } // closed by Stop
-				lock (gate) Handle(context);
+				lock (gate)
+					if (listener.IsListening) // Stop may have closed it while this request waited
+						Handle(context);
 			}
 		}
 
