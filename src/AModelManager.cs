@@ -137,6 +137,24 @@ public abstract class AModelManager : MonoBehaviour
         }
         return copy;
     }
+    //adds to newBuffer the entries of buffer that were not being sent, those queued meanwhile
+    protected void KeepQueuedEntries(JSONObject buffer, List<JSONObject> sending, JSONObject newBuffer)
+    {
+        for (int i = 0; i < buffer.Count; i++)
+        {
+            if (!sending.Contains(buffer.list[i]))
+            {
+                if (buffer.keys == null)
+                {
+                    newBuffer.Add(buffer.list[i]);
+                }
+                else
+                {
+                    newBuffer.AddField(buffer.keys[i], buffer.list[i]);
+                }
+            }
+        }
+    }
     private void RemoveFields(JSONObject entry)
     {
         foreach (string field in invalidFields)

@@ -12,7 +12,7 @@ public class CacheManager : MonoBehaviour
 	public const string dateTimeFormat = "MM/dd/yy hh:mm:ss.fff tt";
 	public const string dateTimeReadableFormat = "MM/dd/yy h:mm:ss tt";
 	public const int kThumbnailSizeReduction = 2;
-	public const string kApiUrl = "http://placement-sync.example/v3WS/v3SyncWS.asmx";
+	public const string kApiUrl = "https://placement-sync.example/v3WS/v3SyncWS.asmx";
 	public const string kEndpointSendShare = "/SendShares";
     public const string kEndpointGetMainSync = "/GetMainSync";
     public const string kEndpointGetRecentShares = "/GetRecentShares";
@@ -520,9 +520,9 @@ public class CacheManager : MonoBehaviour
 					continue;
 				}
 				//check if localentry has modified timestamp
-				else if(localEntry.GetField(manager.GetTimestampFieldname()) == null && serverEntry.GetField(manager.GetTimestampFieldname()) == null)
+				else if(localEntry.GetField(manager.GetTimestampFieldname()) == null || serverEntry.GetField(manager.GetTimestampFieldname()) == null)
 				{
-					//localentry doesnt have timestamp, server doesnt either
+					//localentry or server entry doesnt have timestamp
 					if(serverEntry.GetField("DefaultEntry") == null || serverEntry.GetField("DefaultEntry").b == false)
 					{
 						manager.pullBuffer.AddField(key, serverEntry);
@@ -784,7 +784,7 @@ public class CacheManager : MonoBehaviour
 			done = www.isDone;
 			hasErro = !string.IsNullOrEmpty(www.error);
 			
-			if(done)
+			if(done && !hasErro)
 			{
 				Debug.Log("Success: " + filePath);
 				return www.bytes;

@@ -469,8 +469,9 @@ public class PhotoManager : AModelManager
             yield break;
         }
         JSONObject newPushBuffer = new JSONObject();
+        List<JSONObject> sending = new List<JSONObject>(pushBuffer.list);
 
-        foreach (JSONObject pushEntry in pushBuffer.list)
+        foreach (JSONObject pushEntry in sending)
         {
             //get photo to send
             JSONObject dataBody = new JSONObject();
@@ -502,7 +503,7 @@ public class PhotoManager : AModelManager
             fullPostData.AddField("Data", imageData);
             byte[] postData = System.Text.Encoding.UTF8.GetBytes(fullPostData.ToString());
 
-            WWW www = new WWW("http://gallery.example/v3WS/v3ServiceWS.asmx/SendImageForGallery", postData, CacheManager.Instance.headers);
+            WWW www = new WWW("https://gallery.example/v3WS/v3ServiceWS.asmx/SendImageForGallery", postData, CacheManager.Instance.headers);
             yield return www;
             if (!string.IsNullOrEmpty(www.error))
             {
@@ -542,7 +543,8 @@ public class PhotoManager : AModelManager
             }
         }
 
-        //setup new push buffer
+        //setup new push buffer, keeping the entries queued while sending
+        KeepQueuedEntries(pushBuffer, sending, newPushBuffer);
         pushBuffer.Clear();
         pushBuffer = newPushBuffer;
         SavePushBuffer();
@@ -556,7 +558,8 @@ public class PhotoManager : AModelManager
         }
 
         JSONObject newDeleteBuffer = new JSONObject();
-        foreach (JSONObject deleteEntry in deleteBuffer.list)
+        List<JSONObject> sending = new List<JSONObject>(deleteBuffer.list);
+        foreach (JSONObject deleteEntry in sending)
         {
             string uniquePhotoID = string.Empty;
             if (!JSONObject.TryGetFieldString(deleteEntry, "UniquePhotoID", out uniquePhotoID))
@@ -592,7 +595,7 @@ public class PhotoManager : AModelManager
 
             //post data to server
             byte[] postData = System.Text.Encoding.UTF8.GetBytes(dataBody.ToString());
-            WWW www = new WWW("http://gallery.example/v3WS/v3ServiceWS.asmx/DeleteImage", postData, CacheManager.Instance.headers);
+            WWW www = new WWW("https://gallery.example/v3WS/v3ServiceWS.asmx/DeleteImage", postData, CacheManager.Instance.headers);
             yield return www;
             if (!string.IsNullOrEmpty(www.error))
             {
@@ -629,7 +632,8 @@ public class PhotoManager : AModelManager
             }
         }
 
-        //setup new delete buffer
+        //setup new delete buffer, keeping the entries queued while sending
+        KeepQueuedEntries(deleteBuffer, sending, newDeleteBuffer);
         deleteBuffer.Clear();
         deleteBuffer = newDeleteBuffer;
         SaveDeleteBuffer();
@@ -643,8 +647,9 @@ public class PhotoManager : AModelManager
         }
 
         JSONObject newUpdateBuffer = new JSONObject();
+        List<JSONObject> sending = new List<JSONObject>(updateBuffer.list);
 
-        foreach (JSONObject updateEntry in updateBuffer.list)
+        foreach (JSONObject updateEntry in sending)
         {
             string uniquePhotoID = string.Empty;
             if (!JSONObject.TryGetFieldString(updateEntry, "UniquePhotoID", out uniquePhotoID))
@@ -668,7 +673,7 @@ public class PhotoManager : AModelManager
 
             //post data to server
             byte[] postData = System.Text.Encoding.UTF8.GetBytes(dataBody.ToString());
-            WWW www = new WWW("http://gallery.example/v3WS/v3ServiceWS.asmx/UpdateImage", postData, CacheManager.Instance.headers);
+            WWW www = new WWW("https://gallery.example/v3WS/v3ServiceWS.asmx/UpdateImage", postData, CacheManager.Instance.headers);
             yield return www;
             if (!string.IsNullOrEmpty(www.error))
             {
@@ -694,6 +699,7 @@ public class PhotoManager : AModelManager
                 Debug.Log("SendUpdateBuffer() RESPONSE: " + d);
             }
         }
+        KeepQueuedEntries(updateBuffer, sending, newUpdateBuffer);
         updateBuffer.Clear();
         updateBuffer = newUpdateBuffer;
         SaveUpdateBuffer();

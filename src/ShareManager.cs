@@ -88,6 +88,7 @@ public class ShareManager : AModelManager {
             return string.Empty;
         }
         string uniqueShareID = AssetManager.GenerateUniqueID();
+        string firstShareID = uniqueShareID;
         DateTime timestamp = DateTime.Now;
         JSONObject sharesJson = new JSONObject( JSONObject.Type.ARRAY );
         List<ShareModel> newShares = new List<ShareModel>();
@@ -125,7 +126,7 @@ public class ShareManager : AModelManager {
         foreach ( ShareModel share in newShares ) {
             recentShares.Add( share );
         }
-        return uniqueShareID;
+        return firstShareID;
     }
 
     private ShareModel CreateShareModelEntry( string uniqueShareID, string pdfUrl, int pdfID, string uniquePhotoID, string senderFirstName, string senderLastName, string senderEmail, List<string> destinationEmails, List<string> destinationFirstNames, List<string> destinationLastNames, string message, DateTime timestamp ) {
@@ -171,7 +172,8 @@ public class ShareManager : AModelManager {
             yield break;
         }
         JSONObject newPushBuffer = new JSONObject();
-        foreach ( JSONObject pushEntry in pushBuffer.list ) {
+        List<JSONObject> sending = new List<JSONObject>( pushBuffer.list );
+        foreach ( JSONObject pushEntry in sending ) {
             JSONObject dataBody = new JSONObject();
             dataBody.AddField( "Shares", RemoveInvalidFields( pushEntry ) );
             dataBody.Absorb( CacheManager.Instance.GetActiveUser().GetUserDataHeaderJSON() );
@@ -197,6 +199,7 @@ public class ShareManager : AModelManager {
                 JSONObject d = json.GetField( "d" );
                 if ( d.ToStringPlain() != "Success" ) {
                     Debug.LogError( "PushData() SendShare failed!" + d.ToStringPlain() );
+                    newPushBuffer.AddField( "failed_nonErrorWww", pushEntry );
                 }
                 else if ( pushEntry.IsArray && pushEntry.list != null ) {
                     foreach ( JSONObject subEntry in RemoveInvalidFields( pushEntry ).list ) {
@@ -219,6 +222,7 @@ public class ShareManager : AModelManager {
                 }
             }
         }
+        KeepQueuedEntries( pushBuffer, sending, newPushBuffer );
         pushBuffer.Clear();
         pushBuffer = newPushBuffer;
         SavePushBuffer();

@@ -223,8 +223,8 @@ public class ShareModel : AModel
             return false;
         }
 
-        if (GetShareType() == ShareType.PDF && pdfModel.Verify() == false ||
-            GetShareType() == ShareType.Photo && photoModel.Verify() == false)
+        if (GetShareType() == ShareType.PDF && (pdfModel == null || pdfModel.Verify() == false) ||
+            GetShareType() == ShareType.Photo && (photoModel == null || photoModel.Verify() == false))
         {
             return false;
         }

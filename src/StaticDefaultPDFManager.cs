@@ -69,11 +69,14 @@ public class StaticDefaultPDFManager : MonoBehaviour {
 		while (true) {
 			bool testBool = web.isDone;
 			bool testBool2 = !String.IsNullOrEmpty(web.error);
-			if (testBool) {
+			if (testBool && !testBool2) {
 				Debug.Log ("PDF Load Success: " + pdfPath);
-				return newData = web.bytes;
+				newData = web.bytes;
+				web.Dispose();
+				return newData;
 			} else if (testBool2) {
 				Debug.Log("Load PDF Copy Error: " + web.error);
+				web.Dispose();
 				return null;
 			}
 		}

@@ -66,8 +66,7 @@ public class User {
 	// add 'UserData' and the email + credential to a json
 	public void AddUserHeaderTo(JSONObject target){
 		if ( IsValidUser() ){
-			string j = "{\"" + kEmailField + "\":\"" + email + "\"," + "\"" + kCredential + "\":\"" + credential + "\"}";
-			var jo = new JSONObject(j, -2, false, false);
+			var jo = GetUserDataHeaderJSON().GetField(kUserHeaderKey);
 			target.AddField(kUserHeaderKey, jo);
 		}
 		else {
@@ -93,7 +92,7 @@ public class User {
 	public string GetUserDataHeader(){
 		string j = string.Empty;
 		if ( IsValidUser() ){
-			j = "{\"" + kUserHeaderKey + "\":{\"" + kEmailField + "\":\"" + email + "\"," + "\"" + kCredential + "\":\"" + credential + "\"}}";
+			j = GetUserDataHeaderJSON().ToString();
 		}
 		else {
 			j = "{\"UserData\":{\"Credential\":\"DEFAULT\",\"Email\":\"DEFAULT\"}}";

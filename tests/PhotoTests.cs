@@ -112,10 +112,15 @@ public class PhotoTests
 		Assert.Equal("Home", Harness.StartAs(Harness.RepEmail, Harness.RepPasscode));
 		string kept = Save("LTX"), deleted = Save("ADX"), early = Save("FMX-20");
 		AssetManager.Instance.FavoritePhoto(Photo(early), true);
+		// a photo saved, then deleted, while a push waits on the server goes with the next push
+		Assert.True(EngineHost.RunUntil(() => Photos.IsPushingData, 400));
+		string late = Save("LTX");
 		Push();
 		Assert.All(AssetManager.Instance.GetPhotoList(), p => Assert.False(string.IsNullOrEmpty(p.screenshotUrl)));
 		AssetManager.Instance.FavoritePhoto(Photo(kept), true);
 		AssetManager.Instance.DeletePhoto(deleted);
+		Assert.True(EngineHost.RunUntil(() => Photos.IsPushingData, 400));
+		AssetManager.Instance.DeletePhoto(late);
 		Push();
 		Assert.Empty(EngineHost.Exceptions);
 

@@ -182,6 +182,14 @@ public class ShareTests
 		Assert.Contains(shares, s => s.GetShareType() == Kind.PDF && s.pdfID == pdf.pdfID);
 		Assert.Contains(shares, s => s.uniquePhotoID == photo && s.photoUrl == screenshotUrl);
 		Assert.All(shares, s => Assert.Equal(new[] { "Al", "Bo" }, s.firstNames));
+
+		// a share made while the push waits on the server goes with the next push
+		void ShareSheet(string to) { AssetManager.Instance.Share(new List<string> { pdf.pdfUrl }, new List<int> { pdf.pdfID }, new List<string>(), "Riley", "Rep",
+			Harness.RepEmail, new List<string> { to }, new List<string> { "Cy" }, new List<string> { "Cole" }, ""); }
+		ShareSheet("c@store.example");
+		Assert.True(EngineHost.RunUntil(() => CacheManager.Instance.ShareManager.IsPushingData, 400));
+		ShareSheet("d@store.example");
+		Assert.True(EngineHost.RunUntil(() => Harness.Server.Emails.Any(m => m.To == "d@store.example"), 1000));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
