@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class BottomButtonUICu : MonoBehaviour
 {
-    private Holder holder = GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>();
+    private Holder holder;
     public Toggle toggleOne,toggleTwo,toggleThree,toggleFour;
     public Image arrowOne,arrowTwo,arrowThree,arrowFour;
     public Button grayOverlayButton;
@@ -16,6 +16,7 @@ public class BottomButtonUICu : MonoBehaviour
 
     void Start()
     {
+        holder = GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>();
         ResetMenus();
     }
 
@@ -29,7 +30,7 @@ public class BottomButtonUICu : MonoBehaviour
     {
         systemMenu.SetActive(false);
         systemInfoMenu.SetActive(false);
-        systemMenu.SetActive(false);
+        patternMenu.SetActive(false);
         systemInfoMenu.SetActive(false);
         colorMenu.SetActive(false);
         fmxColorMenu.SetActive(false);
@@ -49,7 +50,7 @@ public class BottomButtonUICu : MonoBehaviour
     {
         arrowTwo.gameObject.SetActive(toggleTwo.isOn);
         grayOverlayButton.gameObject.SetActive(toggleTwo.isOn);
-        systemMenu.SetActive(toggleTwo.isOn);
+        patternMenu.SetActive(toggleTwo.isOn);
         systemInfoMenu.SetActive(!toggleTwo.isOn ? toggleTwo.isOn : !toggleTwo.isOn);
     }
 

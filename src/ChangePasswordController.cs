@@ -26,6 +26,12 @@ public class ChangePasswordController : MonoBehaviour
         UpdateStatus(string.Empty);
     }
 
+    void OnDestroy()
+    {
+        InternetCheckEventHandler.ConnectionFound -= UpdateStatus;
+        InternetCheckEventHandler.ConnectionLost -= UpdateStatus;
+    }
+
     public void UpdateStatus(string status)
 	{
 		connection = InternetCheckEventHandler.IsNetVerified ();
@@ -97,7 +103,7 @@ public class ChangePasswordController : MonoBehaviour
     {
         // Only a d field reading exactly Success counts. Anything else shows the error text. The
         // popup appears only on success and is hidden again by ClickOkPassword.
-        if (response.GetField("d").ToStringPlain() != "Success")
+        if (response.GetField("d") == null || response.GetField("d").ToStringPlain() != "Success")
         {
             errorText.gameObject.SetActive(true);
             errorText.text = "Password could not be reset.";

@@ -51,6 +51,12 @@ public class LoginController : MonoBehaviour
         UpdateStatus(string.Empty);
     }
 
+    void OnDestroy()
+    {
+        InternetCheckEventHandler.ConnectionFound -= UpdateStatus;
+        InternetCheckEventHandler.ConnectionLost -= UpdateStatus;
+    }
+
     public void UpdateStatus(string status)
     {
         connection = InternetCheckEventHandler.IsNetVerified();
@@ -137,7 +143,8 @@ public class LoginController : MonoBehaviour
         StopLoadingSpinner(); 
         // Expects {"d":{"Status":"Success","FirstName":...,"LastName":...}}; any other Status
         // shows the error text.
-        if (response.GetField("d").GetField("Status").ToStringPlain() == "Success")
+        string status;
+        if (JSONObject.TryGetFieldString(response.GetField("d"), "Status", out status) && status == "Success")
         {
 			// Restarted so the spinner stays up until the cache has loaded and the scene changes.
 			StartLoadingSpinner ();

@@ -13,6 +13,7 @@ public class PDFViewer {
         {
             Application.OpenURL(url);
             yield return new WaitForEndOfFrame();
+            yield break;
         }
 
 		string urlToOpen = "file://" + url;

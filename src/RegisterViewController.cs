@@ -73,6 +73,12 @@ public class RegisterViewController : MonoBehaviour {
         errorTags();
     }
 
+    void OnDestroy()
+    {
+        InternetCheckEventHandler.ConnectionFound -= UpdateStatus;
+        InternetCheckEventHandler.ConnectionLost -= UpdateStatus;
+    }
+
     public void UpdateStatus(string status)
     {
         connection = InternetCheckEventHandler.IsNetVerified();
@@ -254,6 +260,7 @@ public class RegisterViewController : MonoBehaviour {
             Debug.Log("Post failed: " + www.error);
             errorPrint(www.error); 
         }    
+        www.Dispose();
     }
 
     private void checkSuccessRegister(string error)

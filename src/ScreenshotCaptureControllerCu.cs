@@ -31,6 +31,7 @@ public class ScreenshotCaptureControllerCu : MonoBehaviour
                 var bytes = File.ReadAllBytes(fullPath);
                 screenshotTexture.LoadImage(bytes);
                 loopCount++;
+                yield return null;
             }
             SingletonStore<SingletonManager>.Instance.screenshotTexture = screenshotTexture;
             Application.LoadLevelAsync(nextScene);

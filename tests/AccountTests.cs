@@ -204,6 +204,23 @@ public class AccountTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	[Fact]
+	public void FailedLogInAndResetRequestsShowTheirErrors()
+	{
+		LoginScene s = Open();
+		Harness.Server.Stop(); // the connection drops after the check found it
+
+		LogIn(s, Harness.RepEmail, Harness.RepPasscode);
+		Assert.Equal("Email or password wrong", s.loginError.text);
+		Assert.False(s.spinner.gameObject.activeSelf);
+		s.forgotEmail.text = Harness.RepEmail;
+		s.forgot.ClickForgotPassword();
+		Run();
+		Assert.Equal("Password could not be reset.", s.forgotError.text);
+		Assert.True(s.forgotError.gameObject.activeSelf);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	static void FillRegistration(LoginScene s, string email)
 	{
 		s.firstName.text = "Dana";

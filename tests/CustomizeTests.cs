@@ -207,7 +207,7 @@ public class CustomizeTests
 		AssertMenus(s, false, false, false, false, false);
 		Assert.True(s.tabs.All(t => !t.isOn) && s.arrows.All(a => !a.gameObject.activeSelf));
 
-		// The other bottom bars over the same menus: tabs 1-2 system (or brand), 3 colour, 4 soap.
+		// The other bottom bars over the same menus: tab 1 system (or brand), 2 pattern (or system), 3 colour, 4 soap.
 		GameObject bar = new GameObject("BottomButtons");
 		bar.SetActive(false);
 		Toggle[] t = Many<Toggle>(bar, "Tab", 4);
@@ -225,9 +225,9 @@ public class CustomizeTests
 		bar.SetActive(true);
 		EngineHost.Frame();
 
-		t[0].isOn = t[2].isOn = t[3].isOn = true;
-		one.ToggleOne_Click(); one.ToggleThree_Click(); one.ToggleFour_Click();
-		AssertMenus(s, true, false, true, false, true, overlay);
+		t[0].isOn = t[1].isOn = t[2].isOn = t[3].isOn = true;
+		one.ToggleOne_Click(); one.ToggleTwo_Click(); one.ToggleThree_Click(); one.ToggleFour_Click();
+		AssertMenus(s, true, false, true, true, true, overlay);
 		one.DismissMenusButton_Click();
 		AssertMenus(s, false, false, false, false, false, overlay);
 		t[0].isOn = t[1].isOn = t[2].isOn = t[3].isOn = true;

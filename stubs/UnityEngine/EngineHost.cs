@@ -174,10 +174,15 @@ namespace UnityEngine
 			return c;
 		}
 
+		// Set while a script's constructor and field initializers run, where Unity refuses scene lookups.
+		internal static bool constructing;
+
 		static Component Create(Type type)
 		{
+			constructing = true;
 			try { return (Component)Activator.CreateInstance(type, true); }
 			catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+			finally { constructing = false; }
 		}
 
 		// A RectTransform takes the Transform's place, keeping parent, children and position.

@@ -105,7 +105,11 @@ namespace UnityEngine
 
 		// Active objects only.
 		public static GameObject Find(string name) { return EngineHost.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
-		public static GameObject FindGameObjectWithTag(string tag) { return EngineHost.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			if (EngineHost.constructing) throw new InvalidOperationException("FindGameObjectWithTag may not be called from a script's constructor or field initializer; call it in Awake or Start.");
+			return EngineHost.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
+		}
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return EngineHost.objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
 	}
 
