@@ -286,9 +286,9 @@ public class AssetManager : MonoBehaviour {
             // Get brand by ID, and return all soaps for selected brand
             foreach (BrandModel bm in CacheManager.Instance.BrandManager.Brands) {
                 if (bm.brandID == brandID) {
-                    foreach (int sopID in bm.soapIDs) {
-                        if (!soaps.Contains(CacheManager.Instance.SoapManager.GetSoap(sopID))) {
-                            soaps.Add(CacheManager.Instance.SoapManager.GetSoap(sopID));
+                    foreach (int soapID in bm.soapIDs) {
+                        if (!soaps.Contains(CacheManager.Instance.SoapManager.GetSoap(soapID))) {
+                            soaps.Add(CacheManager.Instance.SoapManager.GetSoap(soapID));
                         }
                     }
                 }

@@ -41,8 +41,8 @@ public class BrandManager : AModelManager
 		}
 
 		foreach (JSONObject j in cache.list) {
-			BrandModel photo = new BrandModel(j);
-			brands.Add(photo);
+			BrandModel brand = new BrandModel(j);
+			brands.Add(brand);
 		}
 	}
 

@@ -293,11 +293,11 @@ public class GalleryController : MonoBehaviour {
         int topLim;
         int bottomLim;
         int numOfElements = galleryElements.Count;
-        int num = (int)(position * (numOfElements - 4));
+        int firstVisible = (int)(position * (numOfElements - 4));
 
-        topLim = num - buffer;
+        topLim = firstVisible - buffer;
         topLim = (topLim > 0) ? topLim : 0;
-        bottomLim = num + 3 + buffer;
+        bottomLim = firstVisible + 3 + buffer;
         bottomLim = (bottomLim < numOfElements) ? bottomLim : numOfElements - 1;
 
         GalleryElement element;

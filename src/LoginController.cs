@@ -115,11 +115,11 @@ public class LoginController : MonoBehaviour
     IEnumerator POST(JSONObject login)
     {
         string jsonString = login.ToString();
-        byte[] data_ = System.Text.Encoding.UTF8.GetBytes(jsonString);
+        byte[] postData = System.Text.Encoding.UTF8.GetBytes(jsonString);
         Dictionary<string, string> headers = new Dictionary<string, string>();
         headers.Add("Content-Type", "application/json");
         Debug.Log("Sending login request");
-        WWW www = new WWW("https://dispenser-placement.example/v3WS/v3TelnonoWS.asmx/VerifyUser", data_, headers);
+        WWW www = new WWW("https://dispenser-placement.example/v3WS/v3TelnonoWS.asmx/VerifyUser", postData, headers);
 
         yield return www;
         Debug.Log("Text: " + www.text);

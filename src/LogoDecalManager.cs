@@ -47,8 +47,8 @@ public class LogoDecalManager : AModelManager {
 		if (logoDecals == null)
 			logoDecals = new List<LogoDecalModel> ();
 		foreach (JSONObject cachedModel in cache.list) {
-			LogoDecalModel b = new LogoDecalModel(cachedModel);
-			logoDecals.Add (b);
+			LogoDecalModel decal = new LogoDecalModel(cachedModel);
+			logoDecals.Add (decal);
 		}
 	}
 	
@@ -162,11 +162,11 @@ public class LogoDecalManager : AModelManager {
 		return tex;
 	}
 
-	public string GetLogoDecalPath(LogoDecalModel bm)
+	public string GetLogoDecalPath(LogoDecalModel decal)
 	{
-		if(bm!=null && !string.IsNullOrEmpty(bm.filename))
+		if(decal!=null && !string.IsNullOrEmpty(decal.filename))
 		{
-			return GetBasePath() + bm.filename;
+			return GetBasePath() + decal.filename;
 		}
 		return null;
 	}

@@ -35,14 +35,14 @@ public class PhotoReview : MonoBehaviour
         // Tells the level loaded next that the capture step has finished.
         PlayerPrefs.SetString(Holder.ScreenCaptureCheck, Holder.Success);
 
-        var filePath = "";
-        filePath = AssetManager.Instance.SavePhoto (texture, holder.sharePhotoData.brandName, holder.sharePhotoData.dispenserName, 
+        var uniquePhotoID = "";
+        uniquePhotoID = AssetManager.Instance.SavePhoto (texture, holder.sharePhotoData.brandName, holder.sharePhotoData.dispenserName, 
         	holder.sharePhotoData.fasciaColor, holder.sharePhotoData.cabColor, holder.sharePhotoData.pattern, holder.sharePhotoData.formula);
 
         // In the share preview the saved photo is queued, and the last level opens the share panel.
         if (Application.loadedLevelName == "SharePreview")
         {
-            holder.ImageList.Add(filePath);
+            holder.ImageList.Add(uniquePhotoID);
             PlayerPrefs.SetString(Holder.ShareCaptureCheck, Holder.Success);
             PlayerPrefs.SetString(Holder.ShareTest, Holder.Success);
         }

@@ -242,11 +242,11 @@ public class RegisterViewController : MonoBehaviour {
     IEnumerator POST(JSONObject registration)
     {
         string jsonString = registration.ToString();
-        byte[] data_ = System.Text.Encoding.UTF8.GetBytes(jsonString);
+        byte[] postData = System.Text.Encoding.UTF8.GetBytes(jsonString);
         Dictionary<string, string> headers = new Dictionary<string, string>();
         headers.Add("Content-Type", "application/json");
         Debug.Log(registration.Print(false));
-        WWW www = new WWW("https://dispenser-placement.example/v3WS/v3TelnonoWS.asmx/RegisterUser", data_, headers);
+        WWW www = new WWW("https://dispenser-placement.example/v3WS/v3TelnonoWS.asmx/RegisterUser", postData, headers);
         yield return www;
         checkSuccessRegister(www.text);
 
@@ -263,11 +263,11 @@ public class RegisterViewController : MonoBehaviour {
         www.Dispose();
     }
 
-    private void checkSuccessRegister(string error)
+    private void checkSuccessRegister(string response)
     {
         successScreen = true; 
         // Substring checks on the raw body text, not on parsed JSON.
-        if (error.Contains("Sucess"))
+        if (response.Contains("Sucess"))
         {
             if(Application.loadedLevelName == "Login")
             {
@@ -276,7 +276,7 @@ public class RegisterViewController : MonoBehaviour {
             }
             successanimator.SetTrigger("Success");
         }
-        else if (error.Contains("Object reference not set to an instance of an object"))
+        else if (response.Contains("Object reference not set to an instance of an object"))
         {
             errorPrint("Invalid email address");
             successanimator.SetTrigger("Success"); 

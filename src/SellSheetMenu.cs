@@ -80,10 +80,10 @@ public class SellSheetMenu : MonoBehaviour {
     {
         // Starts at the current queue size and is adjusted per change. Example: 2 queued, one
         // checked and one unchecked gives 2.
-        int v = 0;
+        int sellSheetCount = 0;
         foreach (int no in holder.PDFList)
         {
-            v++; 
+            sellSheetCount++; 
         }
         //Set Holder's list of selected sell sheets to contain all <checked> sell sheet cells
         foreach (SellSheetCell sellSheetCell in sellSheetCellList)
@@ -92,7 +92,7 @@ public class SellSheetMenu : MonoBehaviour {
                 {
                     holder.PDFList.Add(sellSheetCell.sellSheetId);
                     holder.pdfUrlList.Add(sellSheetCell.sellSheetUrl);
-                    v++; 
+                    sellSheetCount++; 
                 }
 				 
             }
@@ -100,13 +100,13 @@ public class SellSheetMenu : MonoBehaviour {
             {
                 holder.PDFList.Remove(sellSheetCell.sellSheetId);
                 holder.pdfUrlList.Remove(sellSheetCell.sellSheetUrl);
-                v--;
+                sellSheetCount--;
             }
         }
 
-        if(v > 0)
+        if(sellSheetCount > 0)
         {
-            sellSheetCountText.text = "Sell Sheet(" + v + ")";
+            sellSheetCountText.text = "Sell Sheet(" + sellSheetCount + ")";
         }
         else{
             sellSheetCountText.text = "Sell Sheet";

@@ -156,11 +156,11 @@ public class ShareHistoryController : MonoBehaviour
     {
         // Needs an active object tagged Holder with a Holder component; with none, this throws
         // before anything is added.
-        var tempHolder = GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>();
+        var holder = GameObject.FindGameObjectWithTag("Holder").GetComponent<Holder>();
         if (this.isEnlarged)
         {
             // The enlarged image is shared on its own, whatever is selected.
-            tempHolder.ImageList.Add(elementID);
+            holder.ImageList.Add(elementID);
         }
         else
         {
@@ -170,12 +170,12 @@ public class ShareHistoryController : MonoBehaviour
                 // grow in step.
                 if (elem.isSelected && elem.uniquePhotoId == string.Empty)
                 {
-                    tempHolder.PDFList.Add(elem.pdfId);
-                    tempHolder.pdfUrlList.Add(elem.uniquePDFUrl);
+                    holder.PDFList.Add(elem.pdfId);
+                    holder.pdfUrlList.Add(elem.uniquePDFUrl);
                 }
-                else if (elem.isSelected && !tempHolder.ImageList.Contains(elem.uniquePhotoId))
+                else if (elem.isSelected && !holder.ImageList.Contains(elem.uniquePhotoId))
                 {
-                    tempHolder.ImageList.Add(elem.uniquePhotoId);
+                    holder.ImageList.Add(elem.uniquePhotoId);
                 }
             }
         }

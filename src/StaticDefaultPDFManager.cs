@@ -67,14 +67,14 @@ public class StaticDefaultPDFManager : MonoBehaviour {
 		// read them.
 		WWW web = new WWW(pdfPath);
 		while (true) {
-			bool testBool = web.isDone;
-			bool testBool2 = !String.IsNullOrEmpty(web.error);
-			if (testBool && !testBool2) {
+			bool done = web.isDone;
+			bool hasError = !String.IsNullOrEmpty(web.error);
+			if (done && !hasError) {
 				Debug.Log ("PDF Load Success: " + pdfPath);
 				newData = web.bytes;
 				web.Dispose();
 				return newData;
-			} else if (testBool2) {
+			} else if (hasError) {
 				Debug.Log("Load PDF Copy Error: " + web.error);
 				web.Dispose();
 				return null;

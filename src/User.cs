@@ -90,14 +90,14 @@ public class User {
 	}
 	
 	public string GetUserDataHeader(){
-		string j = string.Empty;
+		string header = string.Empty;
 		if ( IsValidUser() ){
-			j = GetUserDataHeaderJSON().ToString();
+			header = GetUserDataHeaderJSON().ToString();
 		}
 		else {
-			j = "{\"UserData\":{\"Credential\":\"DEFAULT\",\"Email\":\"DEFAULT\"}}";
+			header = "{\"UserData\":{\"Credential\":\"DEFAULT\",\"Email\":\"DEFAULT\"}}";
 		}
-		return j;
+		return header;
 	}
 	
 	public JSONObject GetUserDataHeaderJSON(){
