@@ -25,7 +25,7 @@ public class AddRecipient : MonoBehaviour {
     /// Sets a certain input field active based off countnum int in holder
     /// </summary>
     public void addRecipient()
-    { int test = GameObject.Find("HolderObject").GetComponent<Holder>().countnum;
+    {
         if (GameObject.Find("HolderObject").GetComponent<Holder>().countnum < 9)
         {
             inputFieldsE[GameObject.Find("HolderObject").GetComponent<Holder>().countnum].gameObject.SetActive(true);

@@ -106,9 +106,7 @@ public class BrandManager : AModelManager
         JSONObject key = entry.GetField(this.GetKey());
         int id = int.Parse(key.ToStringPlain());
 
-        BrandModel brandInList = null;
-       
-       	brandInList = this.GetBrand(id);
+        BrandModel brandInList = this.GetBrand(id);
        	 
        	if(brandInList != null)
        		this.brands.Remove(brandInList);

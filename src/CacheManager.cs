@@ -72,7 +72,7 @@ public class CacheManager : MonoBehaviour
 					GameObject prefab = Resources.Load("Prefabs/CacheManager") as GameObject;
 					if(prefab != null)
 					{
-						prefab = GameObject.Instantiate(prefab) as GameObject;
+						prefab = GameObject.Instantiate(prefab);
 					}
 					
 					//instantiate new default CacheManager gameObject in scene
@@ -713,8 +713,7 @@ public class CacheManager : MonoBehaviour
 	
 	public Texture2D LoadPNG(string filePath) 
 	{
-		Texture2D tex;
-		tex = new Texture2D(2, 2, TextureFormat.RGBA32, false);
+		Texture2D tex = new Texture2D(2, 2, TextureFormat.RGBA32, false);
 		
 		byte[] fileData = LoadLocalFileSynchroBytes(filePath);
 		if (fileData != null)
@@ -759,10 +758,7 @@ public class CacheManager : MonoBehaviour
 	
 	byte[] LoadLocalFileSynchroBytes(string filePath)
 	{
-		byte[] data = null;
-		data = LoadLocalFileBytesSync(filePath);
-		
-		return data;
+		return LoadLocalFileBytesSync(filePath);
 	}
 
 	byte[] LoadLocalFileBytesSync(string filePath)

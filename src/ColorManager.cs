@@ -48,9 +48,7 @@ public class ColorManager : AModelManager
         JSONObject key = entry.GetField(this.GetKey());
         int id = int.Parse(key.ToStringPlain());
 
-        ColorModel colorInList = null;
-       
-       	colorInList = this.GetColor(id);
+        ColorModel colorInList = this.GetColor(id);
        	 
        	if(colorInList != null)
        		this.colors.Remove(colorInList);

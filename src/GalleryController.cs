@@ -258,7 +258,7 @@ public class GalleryController : MonoBehaviour {
 
 	private GameObject CreateGalleryElement(PhotoModel photoModel) 
 	{
-		var newObject = (GameObject) Instantiate(galleryElementPrefab);
+		var newObject = Instantiate(galleryElementPrefab);
 		newObject.transform.SetParent(contentObject.transform);
 		// SetParent keeps the world scale by default, which changes localScale under a scaled
 		// canvas, so it is reset to 1.

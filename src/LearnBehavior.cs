@@ -58,7 +58,6 @@ public class LearnBehavior : MonoBehaviour
             shareControl.UpdateDisplay();
         }
         var pdfList = AssetManager.Instance.GetPDFList();
-        int counter = 0;
         foreach (var pdfModel in pdfList)
         {
             if (pdfModel != null)
@@ -69,7 +68,6 @@ public class LearnBehavior : MonoBehaviour
                     list.AddElement(pdfModel.pdfID, newTex, pdfModel.name, AssetManager.Instance.GetPDFPath(pdfModel));
                 }
             }
-            counter++;
         }
 
         pdfManager = GameObject.FindGameObjectWithTag("AssetManager")

@@ -35,11 +35,9 @@ public class PDFEntryBehavior : MonoBehaviour
 
     public void OnClicked()
     {
-        string FilePathTemp = pdfLocation;
-        FilePathTemp = FilePathTemp.Replace(" ", "%20"); // for paths with spaces
+        string filePath = pdfLocation.Replace(" ", "%20"); // for paths with spaces
 
-        IEnumerator item = PDFViewer.ShowPDF(FilePathTemp);
-        StartCoroutine(item);
+        StartCoroutine(PDFViewer.ShowPDF(filePath));
     }
 
     private bool isPdfAvailable(string path)

@@ -476,8 +476,7 @@ public class PhotoManager : AModelManager
             //get photo to send
             JSONObject dataBody = new JSONObject();
             dataBody.AddField("Image", RemoveInvalidFields(pushEntry));
-            JSONObject userDataHeader = new JSONObject();
-            userDataHeader = CacheManager.Instance.GetActiveUser().GetUserDataHeaderJSON();
+            JSONObject userDataHeader = CacheManager.Instance.GetActiveUser().GetUserDataHeaderJSON();
             dataBody.Absorb(userDataHeader);
 
             string uniquePhotoID = string.Empty;
@@ -498,8 +497,7 @@ public class PhotoManager : AModelManager
             imageData.AddField("GalleryImage", Convert.ToBase64String(photoToSend.EncodeToPNG()));
 
             //post data to server
-            JSONObject fullPostData = new JSONObject();
-            fullPostData = dataBody.Copy();
+            JSONObject fullPostData = dataBody.Copy();
             fullPostData.AddField("Data", imageData);
             byte[] postData = System.Text.Encoding.UTF8.GetBytes(fullPostData.ToString());
 
@@ -589,8 +587,7 @@ public class PhotoManager : AModelManager
             //get photo to send
             JSONObject dataBody = new JSONObject();
             dataBody.AddField("Image", RemoveInvalidFields(deleteEntry));
-            JSONObject userDataHeader = new JSONObject();
-            userDataHeader = CacheManager.Instance.GetActiveUser().GetUserDataHeaderJSON();
+            JSONObject userDataHeader = CacheManager.Instance.GetActiveUser().GetUserDataHeaderJSON();
             dataBody.Absorb(userDataHeader);
 
             //post data to server
@@ -667,8 +664,7 @@ public class PhotoManager : AModelManager
             //get photo update to send
             JSONObject dataBody = new JSONObject();
             dataBody.AddField("Image", RemoveInvalidFields(updateEntry));
-            JSONObject userDataHeader = new JSONObject();
-            userDataHeader = CacheManager.Instance.GetActiveUser().GetUserDataHeaderJSON();
+            JSONObject userDataHeader = CacheManager.Instance.GetActiveUser().GetUserDataHeaderJSON();
             dataBody.Absorb(userDataHeader);
 
             //post data to server

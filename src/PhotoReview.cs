@@ -35,8 +35,7 @@ public class PhotoReview : MonoBehaviour
         // Tells the level loaded next that the capture step has finished.
         PlayerPrefs.SetString(Holder.ScreenCaptureCheck, Holder.Success);
 
-        var uniquePhotoID = "";
-        uniquePhotoID = AssetManager.Instance.SavePhoto (texture, holder.sharePhotoData.brandName, holder.sharePhotoData.dispenserName, 
+        var uniquePhotoID = AssetManager.Instance.SavePhoto (texture, holder.sharePhotoData.brandName, holder.sharePhotoData.dispenserName, 
         	holder.sharePhotoData.fasciaColor, holder.sharePhotoData.cabColor, holder.sharePhotoData.pattern, holder.sharePhotoData.formula);
 
         // In the share preview the saved photo is queued, and the last level opens the share panel.

@@ -103,7 +103,6 @@ public class RegisterViewController : MonoBehaviour {
     {
         foreach (Image element in errorImages)
         {
-            Color temporaryColor = element.color;
             element.color = SetColor(element.color, 0);
         }
     }

@@ -42,7 +42,7 @@ public class SellSheetMenu : MonoBehaviour {
             //For each sell sheet in the sell sheet list, create a sell sheet cell, initialize it and setup its fields accordingly
             foreach (PDFModel pdfModel in sellSheetList)
             {
-                var newSellSheetCell = (GameObject)Instantiate(sellSheetCell);
+                var newSellSheetCell = Instantiate(sellSheetCell);
                 // The template cell may be inactive, so each copy is activated.
                 newSellSheetCell.SetActive(true);
                 newSellSheetCell.transform.SetParent(sellSheetListTransform);
@@ -80,11 +80,7 @@ public class SellSheetMenu : MonoBehaviour {
     {
         // Starts at the current queue size and is adjusted per change. Example: 2 queued, one
         // checked and one unchecked gives 2.
-        int sellSheetCount = 0;
-        foreach (int no in holder.PDFList)
-        {
-            sellSheetCount++; 
-        }
+        int sellSheetCount = holder.PDFList.Count;
         //Set Holder's list of selected sell sheets to contain all <checked> sell sheet cells
         foreach (SellSheetCell sellSheetCell in sellSheetCellList)
         {			if (sellSheetCell.toggle.isOn && !holder.PDFList.Contains(sellSheetCell.sellSheetId))

@@ -65,7 +65,7 @@ public class ShareModel : AModel
 
         JSONObject.TryGetFieldString(json, kNotes, out notes);
         JSONObject.TryGetFieldString(json, kPdf, out pdfUrl);
-        pdfID = -1; ;
+        pdfID = -1;
         JSONObject.TryGetFieldInt(json, kPdfID, out pdfID);
         JSONObject.TryGetFieldString(json, kPhotoUrl, out photoUrl);
         JSONObject.TryGetFieldString(json, kUniquePhotoID, out uniquePhotoID);
@@ -262,8 +262,7 @@ public class ShareModel : AModel
 
     public override bool Verify()
     {
-        bool verified = VerifyShareModel(false);
-        return verified;
+        return VerifyShareModel(false);
     }
 }
 #endregion

@@ -13,7 +13,6 @@ public static class SpecialCharacter
     /// </summary>
     public static string AddSpecialCharacters(string dirtyString)
     {
-        string cleanString = dirtyString;
         if (dirtyString.Contains(tmCode))
             dirtyString = dirtyString.Replace(tmCode, tmSpecial);
 
