@@ -344,7 +344,7 @@ public class PhotoManager : AModelManager
         //save associated thumbnail
         Texture2D photoCopy = CacheManager.Instance.CopyTexture(photo);
         CacheManager.Instance.SavePNG(
-            ThumbnailCreator.CreateThumbnail(photoCopy, 2),
+            ThumbnailCreator.CreateThumbnail(photoCopy, CacheManager.kThumbnailSizeReduction),
             GetPhotoImageThumbnailPath(uniquePhotoID));
 
         //error checking
@@ -430,7 +430,7 @@ public class PhotoManager : AModelManager
         }
 
         JSONObject updateJson = model.ToJson();
-        updateJson.AddField("LastChanged", DateTime.Now.ToString("MM/dd/yy hh:mm:ss.fff tt"));
+        updateJson.AddField("LastChanged", DateTime.Now.ToString(CacheManager.dateTimeFormat));
 
         if (!model.sentToServer)
         {

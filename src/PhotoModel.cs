@@ -80,7 +80,7 @@ public class PhotoModel : AModel {
 		json.AddField( kFavorite, this.favorite );
 		json.AddField( kScreenshotUrl, this.screenshotUrl );
 		json.AddField( kUniqueID, this.uniqueID );		
-		json.AddField( kLastModified, this.lastModified.ToString( "MM/dd/yy hh:mm:ss.fff tt" ) );
+		json.AddField( kLastModified, this.lastModified.ToString( CacheManager.dateTimeFormat ) );
 		json.AddField( kRegion, AModel.kRegionGlobal );		
 		json.AddField( kSentToServer, this.sentToServer );
 		return json;

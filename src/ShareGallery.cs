@@ -90,7 +90,7 @@ public class ShareGallery : MonoBehaviour
         var sprite = Sprite.Create(thumbnail, new Rect(0.0f, 0.0f, thumbnail.width, thumbnail.height), Vector2.zero);
         histElement.image.sprite = sprite;
         // Month/day/two-digit year, hour without a leading zero, and an AM/PM marker.
-        histElement.date = share.lastModified.ToString("MM/dd/yy h:mm:ss tt");
+        histElement.date = share.lastModified.ToString(CacheManager.dateTimeReadableFormat);
         histElement.uniquePhotoId = share.uniquePhotoID;
         histElement.pdfId = share.pdfID;
         histElement.uniquePDFUrl = share.pdfUrl;

@@ -178,7 +178,7 @@ public class ShareModel : AModel
         json.AddField(kUniquePhotoID, uniquePhotoID);
         json.AddField(kUniqueID, uniqueID);
 
-        json.AddField(kLastModified, lastModified.ToString("MM/dd/yy hh:mm:ss.fff tt"));
+        json.AddField(kLastModified, lastModified.ToString(CacheManager.dateTimeFormat));
         json.AddField(kRegion, kRegionGlobal);
         json.AddField(kSentToServer, sentToServer);
 

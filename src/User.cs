@@ -106,7 +106,7 @@ public class User {
 		userInner.AddField(kCredential, credential);
 		
 		JSONObject dataRoot = new JSONObject();
-		dataRoot.AddField("UserData", userInner);
+		dataRoot.AddField(kUserHeaderKey, userInner);
 		
 		return dataRoot;
 	}
