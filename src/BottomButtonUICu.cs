@@ -43,7 +43,7 @@ public class BottomButtonUICu : MonoBehaviour
         arrowOne.gameObject.SetActive(toggleOne.isOn);
         grayOverlayButton.gameObject.SetActive(toggleOne.isOn);
         systemMenu.SetActive(toggleOne.isOn);
-        systemInfoMenu.SetActive(!toggleOne.isOn ? toggleOne.isOn : !toggleOne.isOn);
+        systemInfoMenu.SetActive(false);
     }
 
     public void ToggleTwo_Click()
@@ -51,7 +51,7 @@ public class BottomButtonUICu : MonoBehaviour
         arrowTwo.gameObject.SetActive(toggleTwo.isOn);
         grayOverlayButton.gameObject.SetActive(toggleTwo.isOn);
         patternMenu.SetActive(toggleTwo.isOn);
-        systemInfoMenu.SetActive(!toggleTwo.isOn ? toggleTwo.isOn : !toggleTwo.isOn);
+        systemInfoMenu.SetActive(false);
     }
 
     public void ToggleThree_Click()

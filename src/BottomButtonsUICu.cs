@@ -48,7 +48,7 @@ public class BottomButtonsUICu : MonoBehaviour
         arrowOne.gameObject.SetActive(toggleOne.isOn);
         grayOverlayButton.gameObject.SetActive(toggleOne.isOn);
         brandMenu.SetActive(toggleOne.isOn);
-        brandInfoMenu.SetActive(toggleOne.isOn == true ? !toggleOne.isOn : toggleOne.isOn);
+        brandInfoMenu.SetActive(false);
     }
 
     public void ToggleTwo_Click()
@@ -56,7 +56,7 @@ public class BottomButtonsUICu : MonoBehaviour
 		arrowTwo.gameObject.SetActive(toggleTwo.isOn);
 		grayOverlayButton.gameObject.SetActive(toggleTwo.isOn);
 		systemMenu.SetActive(toggleTwo.isOn);
-        systemInfoMenu.SetActive(toggleTwo.isOn == true ? !toggleTwo.isOn : toggleTwo.isOn);
+        systemInfoMenu.SetActive(false);
     }
 
 	public void ToggleThree_Click()

@@ -120,7 +120,7 @@ public class CustomizeScene : MonoBehaviour
         arrowOne.gameObject.SetActive(toggleOne.isOn);
         grayOverlayButton.gameObject.SetActive(toggleOne.isOn);
         systemMenu.SetActive(toggleOne.isOn);
-        systemInfoMenu.SetActive(toggleOne.isOn == true ? !toggleOne.isOn : toggleOne.isOn);
+        systemInfoMenu.SetActive(false);
     }
 
     public void ToggleTwo_Click()
